@@ -1,0 +1,38 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using GongSolutions.Wpf.DragDrop;
+using Source.BibleData;
+
+namespace Component.BibleManager.Forms
+{
+    public class TranslationSelectionMainModel : IDropTarget
+    {
+        public ObservableCollection<BibleInfo> SelectedBibles { get; set; }
+        public ObservableCollection<BibleInfo> AvailableBibles { get; set; }
+
+        public TranslationSelectionMainModel()
+        {
+            SelectedBibles = new ObservableCollection<BibleInfo>();
+            AvailableBibles = new ObservableCollection<BibleInfo>();
+        }
+
+        /// <summary>
+        /// Every hover offers a move with an insertion marker, whichever list is under the pointer.
+        /// </summary>
+        void IDropTarget.DragOver(IDropInfo dropInfo)
+        {
+            dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
+            dropInfo.Effects = DragDropEffects.Move;
+        }
+
+        void IDropTarget.Drop(IDropInfo dropInfo)
+        {
+            // Both the source and target lists must be ObservableCollection<BibleInfo>. The item
+            // is inserted into the target before it is removed from the source.
+            var bibleItem = (BibleInfo) dropInfo.Data;
+
+            ((ObservableCollection<BibleInfo>) dropInfo.TargetCollection).Insert(dropInfo.InsertIndex, bibleItem);
+            ((ObservableCollection<BibleInfo>) dropInfo.DragInfo.SourceCollection).Remove(bibleItem);
+        }
+    }
+}
