@@ -37,7 +37,7 @@ namespace Bible.Common
         /// <summary>
         /// Walks up the logical parent chain; returns null when the element is not inside a window.
         /// </summary>
-        static public Window FindWindow(FrameworkElement control)
+        static public Window FindWindow(this FrameworkElement control)
         {
             if (control != null)
             {

@@ -72,6 +72,12 @@ namespace Bible.Common.Actions
         }
 
 
+        static public void SendMessage(object sender, string message)
+        {
+            SendMessage(sender, message, MessageType.info);
+        }
+
+
         static public void SendMessage(object sender, string message, MessageType messageType)
         {
             if (_infoMessageEventHandler != null)

@@ -108,7 +108,7 @@ namespace Bible.Common.Data
 			return true;
 		}
 
-		public static Version GetVersion( SqlCeDataReader reader, string columnName )
+		public static Version GetVersion( this SqlCeDataReader reader, string columnName )
 		{
 			var dataStr = GetString( reader, columnName );
 
@@ -121,7 +121,7 @@ namespace Bible.Common.Data
 		}
 
 
-		public static Guid GetGuid( SqlCeDataReader reader, string columnName )
+		public static Guid GetGuid( this SqlCeDataReader reader, string columnName )
 		{
 			var guidOrdinal = reader.GetOrdinal( columnName );
 
@@ -130,38 +130,38 @@ namespace Bible.Common.Data
 			return reader.IsDBNull( guidOrdinal ) ? Guid.Empty : reader.GetGuid( guidOrdinal );
 		}
 
-		public static short GetInt16( SqlCeDataReader reader, string columnName )
+		public static short GetInt16( this SqlCeDataReader reader, string columnName )
 		{
 			var dataOrdinal = reader.GetOrdinal( columnName );
 			return reader.IsDBNull( dataOrdinal ) ? default( short ) : reader.GetInt16( dataOrdinal );
 		}
 
-		public static int? GetNullableInt32( SqlCeDataReader reader, string columnName )
+		public static int? GetNullableInt32( this SqlCeDataReader reader, string columnName )
 		{
 			var dataOrdinal = reader.GetOrdinal( columnName );
 			return reader.IsDBNull( dataOrdinal ) ? default( int? ) : reader.GetInt32( dataOrdinal );
 		}
 
-		public static int GetInt32( SqlCeDataReader reader, string columnName )
+		public static int GetInt32( this SqlCeDataReader reader, string columnName )
 		{
 			var dataOrdinal = reader.GetOrdinal( columnName );
 			return reader.IsDBNull( dataOrdinal ) ? default( int ) : reader.GetInt32( dataOrdinal );
 		}
 
-		public static string GetString( SqlCeDataReader reader, string columnName )
+		public static string GetString( this SqlCeDataReader reader, string columnName )
 		{
 			var dataOrdinal = reader.GetOrdinal( columnName );
 			return reader.IsDBNull( dataOrdinal ) ? null : reader.GetString( dataOrdinal );
 		}
 
-		public static Byte[] GetData( SqlCeDataReader reader, string columnName )
+		public static Byte[] GetData( this SqlCeDataReader reader, string columnName )
 		{
 			var dataOrdinal = reader.GetOrdinal( columnName );
 			return reader.IsDBNull( dataOrdinal ) ? null : (Byte[])reader.GetValue( dataOrdinal );
 		}
 
 
-		public static void AddSqlParameter( SqlCeCommand command, string paramName, object value )
+		public static void AddSqlParameter( this SqlCeCommand command, string paramName, object value )
 		{
 			// Null becomes DBNull because a null parameter value is not sent as SQL NULL.
 			if( value != null )
@@ -173,7 +173,7 @@ namespace Bible.Common.Data
 			command.Parameters.AddWithValue( paramName, DBNull.Value );
 		}
 
-		public static void AddSqlParameter( SqlCeCommand command, string paramName, ExtendedPropertyCollection properties )
+		public static void AddSqlParameter( this SqlCeCommand command, string paramName, ExtendedPropertyCollection properties )
 		{
 			var result = string.Empty;
 			// An empty collection is stored as NULL, not as an empty string.
@@ -191,7 +191,7 @@ namespace Bible.Common.Data
 			command.Parameters.AddWithValue( paramName, DBNull.Value );
 		}
 
-		public static void AddSqlParameter( SqlCeCommand command, string paramName, Version version )
+		public static void AddSqlParameter( this SqlCeCommand command, string paramName, Version version )
 		{
 			if( version != null )
 			{

@@ -59,7 +59,7 @@ namespace Bible.Data.Common.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Trying to upgrade the data source [0].  You may get a connection error.  The data source is most likely older and can not be converted automattically.
+        ///   Looks up a localized string similar to Trying to upgrade the data source {0}.  You may get a connection error.  The data source is most likely older and can not be converted automattically.
         /// </summary>
         internal static string TryingToUpgradeDataSourceMessage {
             get {
