@@ -219,7 +219,7 @@ namespace Source.DictionaryData
 			DictionaryManager.SaveDictionaryInfo(this);
 
 			// Both cases clear the cache, so the next search reads every file again.
-			NotifyNumberOfAvailableResourcesChanged((newDictionary == true ? ResourceChangeType.Added : ResourceChangeType.Updated), this);
+			NotifyNumberOfAvailableResourcesChanged((newDictionary == true ? ResourceChangeType.ResourceAdded : ResourceChangeType.ResourceChanged), this);
 		}
 
 		#endregion
@@ -245,7 +245,7 @@ namespace Source.DictionaryData
 					{
 						_availableDictionariesCache.Remove(info);
 					}
-					NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, info);
+					NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, info);
 				}
 				else
 				{
@@ -258,14 +258,14 @@ namespace Source.DictionaryData
 					{
 						DictionaryManager.DeleteSourceFile(null, resource.SourcePath);
 						_availableDictionariesCache.Remove(resource);
-						NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, resource);
+						NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, resource);
 					}
 					else
 					{
 						// No cached dictionary matched, so the global folder and its subfolders
 						// are searched for the name instead. The event then carries no resource.
 						DictionaryManager.DeleteSourceFile(new Collection<String>() { Path.Combine(CommonFunctions.GetApplicationRootFolder(), GLOBALDICTIONARYSFOLDER) }, name);
-						NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, null);
+						NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, null);
 					}
 				}
 			}

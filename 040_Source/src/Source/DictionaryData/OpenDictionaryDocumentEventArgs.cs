@@ -35,7 +35,7 @@ namespace Source.DictionaryData
 		/// <param name="tag">This specifies an optional tag that could be used to identify processing info</param>
 		/// <param name="showInHistory">Indicates whether this document will be shown in the history. If set to <c>true</c> [show in history].</param>
 		public OpenDictionaryDocumentEventArgs(DictionaryDocument document, string callerName, string name, BitmapImage itemImage, object tag = null, bool showInHistory = true)
-			: base(document, callerName, DocumentType.Dictionary, name, itemImage, tag, showInHistory)
+			: base(document, callerName, DocumentType.DictionaryEntry, name, itemImage, tag, showInHistory)
 		{
 		}
 
@@ -50,7 +50,7 @@ namespace Source.DictionaryData
 		/// <param name="tag">The tag.</param>
 		/// <param name="showInHistory">Indicates whether this document will be shown in the history. If set to <c>true</c> [show in history].</param>
 		public OpenDictionaryDocumentEventArgs(string dictionaryName, string entryName, string callerName, string name, BitmapImage itemImage, object tag = null, bool showInHistory = true)
-			: base(new DictionaryDocument(entryName, dictionaryName), callerName, DocumentType.Dictionary, name, itemImage, tag, showInHistory)
+			: base(new DictionaryDocument(entryName, dictionaryName), callerName, DocumentType.DictionaryEntry, name, itemImage, tag, showInHistory)
 		{
 		}
 	}

@@ -66,7 +66,7 @@ namespace Source.DictionaryData
 			}
 			// Clearing the cache makes the next search read the new files. No resource is passed
 			// with the event.
-			DictionaryInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Added, null);
+			DictionaryInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceAdded, null);
 		}
 		#endregion
 	}
