@@ -122,9 +122,8 @@ namespace Component.DictionaryTools
                        };
             _toolStrips.Add(cmds);
 
-            // Sets how the strip's groups are selected; the enum member name is used exactly as
-            // declared.
-            cmds.ToolGroupType = ToolGroupType.GroupSelectEarch;
+            // The strip goes to the Tools area of the toolbar.
+            cmds.ToolGroupType = ToolGroupType.Tools;
             cmds.ToolGroups = new Collection<ToolGroup>();
 
             toolGroup = new ToolGroup
@@ -143,7 +142,7 @@ namespace Component.DictionaryTools
                                                             {
                                                                 Width = 50,
                                                                 ImagePosition = ButtonImagePosition.Top,
-                                                                PartVisibility = ButtonPartVisibility.Both,
+                                                                PartVisibility = ButtonPartVisibility.ImageAndText,
                                                                 IsToggleable = false
                                                             };
             dictionaryEditor.DynamicButtonDescription.Header = Properties.Resources.DictionaryEditorButtonHeader;
@@ -170,7 +169,7 @@ namespace Component.DictionaryTools
             {
                 Width = 50,
                 ImagePosition = ButtonImagePosition.Top,
-                PartVisibility = ButtonPartVisibility.Both,
+                PartVisibility = ButtonPartVisibility.ImageAndText,
                 IsToggleable = false
             };
             dictionaryConverter.DynamicButtonDescription.Header = Properties.Resources.DictionaryConverterButtonHeader;

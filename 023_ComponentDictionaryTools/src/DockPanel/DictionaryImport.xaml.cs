@@ -101,7 +101,7 @@ namespace Component.DictionaryTools.DockPanel
 			_btnImport.IsEnabled = true;
 
 			// The same message goes to the application messenger and to the dialog log.
-			MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? Bible.Common.Actions.MessageType.Error : Bible.Common.Actions.MessageType.Info);
+			MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? Bible.Common.Actions.MessageType.error : Bible.Common.Actions.MessageType.info);
 			_txtImportedFile.Text += e.Message;
 			CommonFunctions.DoEvents();
 
