@@ -62,6 +62,8 @@ namespace Source.DictionaryData
 				// this is a normal file
 				String filenamePure = Path.GetFileName(fromPath);
 				filename = Path.Combine(CommonFunctions.GetApplicationRootFolder(), "Dict", filenamePure);
+				// The Dict folder does not exist before the first dictionary arrives.
+				Directory.CreateDirectory(Path.GetDirectoryName(filename));
 				File.Copy(fromPath, filename, true);
 			}
 			// Clearing the cache makes the next search read the new files. No resource is passed
