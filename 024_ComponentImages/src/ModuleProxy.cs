@@ -142,8 +142,8 @@ namespace Component.Images
                     var buttonOne = new CommandToolItem();
                     buttonOne.DynamicButtonDescription = new ToolButtonDefinition();
                     buttonOne.DynamicButtonDescription.Width = 50;
-                    buttonOne.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageTop;
-                    buttonOne.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+                    buttonOne.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+                    buttonOne.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     // Toggleable so the button keeps a checked state, which the click handler
                     // reads to decide whether to show or hide.
                     buttonOne.DynamicButtonDescription.IsToggleable = true;
@@ -277,7 +277,7 @@ namespace Component.Images
                         makeVisible, 
                         Properties.Resources.TabName, 
                         header, 
-                        AllowDockType.AllowDockAll, 
+                        AllowDockType.Left | AllowDockType.Right | AllowDockType.Top | AllowDockType.Bottom | AllowDockType.Center, 
                         IMAGE_MANAGER_PANEL_NAME));
             }
         }

@@ -326,7 +326,7 @@ namespace Component.Images.DockPanels
                 {
                     // Send a message
                     MessengerInfoMessage.SendMessage(
-                        Properties.Resources.ModuleName, string.Format("{0} {1} {2}", Properties.Resources.OpenText, imageFileItem.ItemType, imageFileItem.Name), MessageType.Information);
+                        Properties.Resources.ModuleName, string.Format("{0} {1} {2}", Properties.Resources.OpenText, imageFileItem.ItemType, imageFileItem.Name), MessageType.info);
 
                     // Action based on the type
                     switch (imageFileItem.ItemType)
