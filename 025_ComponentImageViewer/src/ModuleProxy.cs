@@ -170,7 +170,7 @@ namespace Component.ImageViewer
                         makeVisible,
                         Component.ImageViewer.Properties.Resources.TabName,
                         panelImage,
-                        AllowDockType.FloatingOnly,
+                        AllowDockType.Center,
                     VIEW_MANAGER_PANEL_NAME,
                     true));
             }
@@ -225,7 +225,7 @@ namespace Component.ImageViewer
             CommandStrip imageViewerTool = new CommandStrip { Name = Component.ImageViewer.Properties.Resources.ImageViewerToolsName, LocationDesiredSequence = 1, LocationDesiredRow = 0 };
             _toolStrips.Add(imageViewerTool);
 
-            imageViewerTool.ToolGroupType = ToolGroupType.MergedToolGroups;
+            imageViewerTool.ToolGroupType = ToolGroupType.Multimedia;
             imageViewerTool.ToolGroups = new Collection<ToolGroup>();
 
 
@@ -240,7 +240,7 @@ namespace Component.ImageViewer
             newViewButton.DynamicButtonDescription = new ToolButtonDefinition();
             newViewButton.DynamicButtonDescription.Width = 50;
             newViewButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
-            newViewButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.All;
+            newViewButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
             newViewButton.DynamicButtonDescription.IsToggleable = false;
             newViewButton.DynamicButtonDescription.Header = Component.ImageViewer.Properties.Resources.ButtonHeaderNewImageViewer;
             newViewButton.ToolTip = Component.ImageViewer.Properties.Resources.ButtonHeaderNewImageViewerToolTip;
@@ -278,7 +278,7 @@ namespace Component.ImageViewer
                 imageViewerTool.LocalConfiguration.DesiredHeight = 620;
                 imageViewerTool.LocalConfiguration.DesiredWidth = 620;
                 imageViewerTool.LocalConfiguration.HelpImage = null;
-                imageViewerTool.LocalConfiguration.ConfigurationFor = ConfigurationForType.LocalConfiguration;
+                imageViewerTool.LocalConfiguration.ConfigurationFor = ConfigurationForType.CurrentCommandGroup;
             }
 
 
@@ -316,18 +316,18 @@ namespace Component.ImageViewer
 
 
         /// <summary>
-        /// Handles file and image-definition requests only. Any exception is reported through the
-        /// messenger, not rethrown.
+        /// Handles image and map requests only, the types the images panel sends. Any exception is
+        /// reported through the messenger, not rethrown.
         /// </summary>
         public void MessengerOpenDocument_OpenDocument(object sender, OpenDocumentEventArgs oa)
         {
-            if (oa.Type == DocumentType.File ||
-                oa.Type == DocumentType.ImageDefinition)
+            if (oa.Type == DocumentType.Image ||
+                oa.Type == DocumentType.Map)
                 try
                 {
                     // A non-string document throws here and is reported by the catch below.
                     var command = (string)oa.Document;
-                    MessengerInfoMessage.SendMessage(this, String.Format("{0} {1}", Component.ImageViewer.Properties.Resources.OpenMessageText, command), MessageType.Information);
+                    MessengerInfoMessage.SendMessage(this, String.Format("{0} {1}", Component.ImageViewer.Properties.Resources.OpenMessageText, command), MessageType.info);
                     // Creates a panel first if needed, so ShowImage has at least one container to
                     // update.
                     CreateOrShowHideView(true);

@@ -26,7 +26,7 @@ namespace Component.ImageViewer.Objects
         ViewContainer _currentContainer;
         DisplayConfiguration _displayConfiguration;
 
-        public string ImageLocation { get { return null; } }
+        public string ImageLocation { get { return _contentToDisplay == null ? null : _contentToDisplay.ImageLocation; } }
         public DisplayConfiguration DisplayConfiguration
         {
             get { return _displayConfiguration; }
