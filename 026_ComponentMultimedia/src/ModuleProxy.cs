@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using Bible.Common;
-using Bible.Module.Common.Messages;
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 
@@ -121,8 +120,8 @@ namespace Component.Multimedia
                     CommandToolItem bt = new CommandToolItem();
                     bt.DynamicButtonDescription = new ToolButtonDefinition();
                     bt.DynamicButtonDescription.Width = 50;// Length
-                    bt.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageBeforeText;
-                    bt.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ForceCompactView;
+                    bt.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+                    bt.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageOnly;
                     bt.DynamicButtonDescription.IsToggleable = true;
                     bt.DynamicButtonDescription.Header = Properties.Resources.ButtonHeader;
                     bt.ToolTip = Properties.Resources.ButtonToolTip;
