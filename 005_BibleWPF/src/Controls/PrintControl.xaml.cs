@@ -1,5 +1,6 @@
 using BibleWPF.Properties;
 using Bible.Module.Common.Plugin;
+using CommonCommands = Bible.Module.Common.Plugin.CommonCommands;
 using System;
 using System.Linq;
 using System.ComponentModel;

@@ -1,4 +1,5 @@
 using Bible.Common.Actions;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -49,8 +50,8 @@ namespace BibleWPF.Controls
                     // group's Count as the height, e.g. three results in one group plot as 3.
                     var groups = item.SearchResults.GroupBy(g => g.GroupName);
 
-                    // If neither radio button is checked, series stays null and the property
-                    // assignments below throw.
+                    // The XAML starts with _rbColumnGraph checked, so one of the two is always
+                    // checked and series is never left null.
                     DataPointSingleSeriesWithAxes series = null;
 
                         if (_rbColumnGraph.IsChecked == true)
@@ -66,9 +67,9 @@ namespace BibleWPF.Controls
                         series.AnimationSequence = AnimationSequence.FirstToLast;
                         series.IsSelectionEnabled = true;
                         series.IsManipulationEnabled = true;
-                        series.ItemsSource = groups;
+                        series.ItemsSource = groups.Select(g => new KeyValuePair<string, int>(g.Key, g.Count()));
                         series.IndependentValuePath = "Key";
-                        series.DependentValuePath = "Count";
+                        series.DependentValuePath = "Value";
 
                         _searchStats.Series.Add(series);
                     
