@@ -3,7 +3,6 @@
 using System.Collections.ObjectModel;
 using System.Data.SqlServerCe;
 using Bible.Common;
-using Source.Common;
 
 #endregion
 

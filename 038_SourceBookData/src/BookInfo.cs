@@ -65,13 +65,13 @@ namespace Source.BookData
                 addNew = true;
             }
             BookManager.SaveBookInfo(this);
-            NotifyNumberOfAvailableResourcesChanged(addNew ? ResourceChangeType.Added : ResourceChangeType.Updated, this);
+            NotifyNumberOfAvailableResourcesChanged(addNew ? ResourceChangeType.ResourceAdded : ResourceChangeType.ResourceChanged, this);
         }
 
         public void UpdateBookInfo()
         {
             BookManager.SaveBookInfo(this);
-            NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Updated, this);
+            NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceChanged, this);
         }
 
         public void DeleteBookChapter(Guid chapterId)
@@ -123,7 +123,7 @@ namespace Source.BookData
                     if (theBook != null)
                         _cahedBookList.Remove(theBook);
                     // Fires even when no cached book matched, then with a null affected resource.
-                    NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Removed, theBook);
+                    NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, theBook);
                 }
                 else
                 {
@@ -135,7 +135,7 @@ namespace Source.BookData
                     {
                         BookManager.DeleteSourceFile(null, theBook.SourcePath);
                         _cahedBookList.Remove(theBook);
-                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Removed, theBook);
+                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, theBook);
                     }
                     else
                     {
@@ -144,7 +144,7 @@ namespace Source.BookData
                         BookManager.DeleteSourceFile(new Collection<string> 
                                     {   System.IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(),
                                                          GLOBALBOOKSFOLDER) }, name);
-                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Removed, null);
+                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, null);
                     }
                 }
             }
@@ -165,9 +165,8 @@ namespace Source.BookData
 
         public static BookInfo GetBookByShortName(string bookCode)
         {
-            // Looks only in the cache, so it returns null after a change notification until
-            // FindAvailableBooks refills it.
-            return _cahedBookList.FirstOrDefault(b => b.Code.Equals(bookCode, StringComparison.OrdinalIgnoreCase));
+            // FindAvailableBooks rescans when a change notification has emptied the cache.
+            return FindAvailableBooks().FirstOrDefault(b => b.Code.Equals(bookCode, StringComparison.OrdinalIgnoreCase));
         }
 
         protected void OnPropertyChanged(string name)

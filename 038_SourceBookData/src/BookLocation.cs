@@ -89,7 +89,7 @@ namespace Source.BookData
         {
             if (ChapterNumber != null && BookInfo != null)
             {
-                if (BookInfo.Chapters.Count >= ChapterNumber)
+                if (BookInfo.Chapters.Count > ChapterNumber)
                 {
                     return GetBookInfo().Chapters[ChapterNumber.GetValueOrDefault()];
                 }

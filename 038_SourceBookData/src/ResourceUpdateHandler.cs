@@ -52,7 +52,7 @@ namespace Source.BookData
 
             // The added books are not known individually, so the affected resource is null. The
             // cache is cleared, which forces a rescan.
-            BookInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Added, null);
+            BookInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceAdded, null);
         }
     }
 }
