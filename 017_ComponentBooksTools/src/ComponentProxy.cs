@@ -150,7 +150,7 @@ namespace Component.BooksTools
             };
             _toolStrips.Add(stripBooks);
 
-            stripBooks.ToolGroupType = ToolGroupType.Combined;
+            stripBooks.ToolGroupType = ToolGroupType.Tools;
             stripBooks.ToolGroups = new System.Collections.ObjectModel.Collection<ToolGroup>();
 
             ToolGroup group1 = new ToolGroup()
@@ -164,8 +164,8 @@ namespace Component.BooksTools
             CommandToolItem item1 = new CommandToolItem();
             item1.DynamicButtonDescription = new ToolButtonDefinition();
             item1.DynamicButtonDescription.Width = 50D;
-            item1.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageLeft;
-            item1.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.PathAndImageVisible;
+            item1.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+            item1.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
             item1.DynamicButtonDescription.IsToggleable = false;
 
             item1.DynamicButtonDescription.Header = Resources.BooksEditorButtonHeader;
@@ -190,8 +190,8 @@ namespace Component.BooksTools
             CommandToolItem item2 = new CommandToolItem();
             item2.DynamicButtonDescription = new ToolButtonDefinition();
             item2.DynamicButtonDescription.Width = 50D;
-            item2.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageLeft;
-            item2.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.PathAndImageVisible;
+            item2.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+            item2.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
             item2.DynamicButtonDescription.IsToggleable = false;
 
             item2.DynamicButtonDescription.Header = Resources.BooksConverterButtonHeader;

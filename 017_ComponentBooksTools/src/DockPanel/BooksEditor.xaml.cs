@@ -199,7 +199,7 @@ namespace Component.BooksTools.DockPanel
 
                     while (_removedObjects.Contains(textItem) == true)
                     {
-                        _removedObjects.Add(textItem);
+                        _removedObjects.Remove(textItem);
                     }
                 }
             }
@@ -307,9 +307,9 @@ namespace Component.BooksTools.DockPanel
             ChapterTextCollection chapterTexts = LbChapterTexts.ItemsSource as ChapterTextCollection;
             if (chapterTexts != null)
             {
-                // New sections start with type None and are added at the end of the chapter's
+                // New sections start with type ParagraphText and are added at the end of the chapter's
                 // list.
-                chapterTexts.Add(new ChapterText() { Type = BookTextType.None });
+                chapterTexts.Add(new ChapterText() { Type = BookTextType.ParagraphText });
             }
         }
         #endregion

@@ -99,7 +99,7 @@ namespace Component.BooksTools.DockPanel
 
             // The result goes to the messenger first, as an error or as information depending on
             // IsError. A modal box then tells the user the outcome.
-            MessengerInfoMessage.SendMessage(this, e.Message, (e.IsError == true) ? MessageType.Error : MessageType.Information);
+            MessengerInfoMessage.SendMessage(this, e.Message, (e.IsError == true) ? MessageType.error : MessageType.info);
             CommonFunctions.DoEvents();
 
             if (e.IsError == true)

@@ -212,7 +212,7 @@ namespace Component.BooksTools.Import
 
                         var chapterText = new ChapterText();
                         chapterText.Text = processedLine;
-                        chapterText.Type = BookTextType.Paragraph;
+                        chapterText.Type = BookTextType.ParagraphText;
                         bookChapter.TextItems.Add(chapterText);
                     }
                 }
