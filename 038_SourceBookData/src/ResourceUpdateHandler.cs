@@ -46,6 +46,8 @@ namespace Source.BookData
                 var filename = System.IO.Path.GetFileName(fromPath);
                 var destPath = System.IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(),
                                       BookInfo.GLOBALBOOKSFOLDER, filename);
+                // The Books folder does not exist before the first book arrives.
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(destPath));
                 // Overwrites a book file with the same name.
                 System.IO.File.Copy(fromPath, destPath, true);
             }
