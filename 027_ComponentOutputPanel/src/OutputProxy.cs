@@ -118,8 +118,8 @@ namespace Component.OutputPanel
 
                     toolButton.DynamicButtonDescription = new ToolButtonDefinition();
                     toolButton.DynamicButtonDescription.Width = 60;
-                    toolButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageOnLeft;
-                    toolButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+                    toolButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+                    toolButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     toolButton.DynamicButtonDescription.IsToggleable = true;
                     toolButton.DynamicButtonDescription.Header = Resources.PanelButtonHeader;
                     toolButton.ToolTip = Resources.PanelButtonToolTip;

@@ -185,8 +185,8 @@ namespace Component.ResourceUpdates
                     CommandToolItem resUpdateButton = new CommandToolItem();
                     resUpdateButton.DynamicButtonDescription = new ToolButtonDefinition();
                     resUpdateButton.DynamicButtonDescription.Width = 60;
-                    resUpdateButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageAboveText;
-                    resUpdateButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.DropDown;
+                    resUpdateButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+                    resUpdateButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     resUpdateButton.DynamicButtonDescription.IsToggleable = true;
                     resUpdateButton.DynamicButtonDescription.Header = Resources.ButtonHeader;
                     resUpdateButton.ToolTip = Resources.ButtonToolTip;
@@ -252,7 +252,7 @@ namespace Component.ResourceUpdates
 
             if (this.DockPanelShowHide != null)
             {
-                System.Drawing.Icon icon = Resources.ResourceUpdates16;
+                System.Drawing.Bitmap icon = Resources.ResourceUpdates16;
                 Image panelIcon = new Image();
                 panelIcon.BeginInit();
                 panelIcon.Source = CommonFunctions.GetImage(icon);
@@ -264,7 +264,7 @@ namespace Component.ResourceUpdates
                            makeVisible,
                            Resources.TabNameResourceUpdates,
                            panelIcon, // icon
-                           AllowDockType.Floatable,
+                           AllowDockType.Center,
                            RES_UPDATE_PANEL_NAME));
             }
         }

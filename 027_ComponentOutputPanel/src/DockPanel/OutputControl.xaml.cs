@@ -45,19 +45,16 @@ namespace Component.OutputPanel.DockPanel
 
         private void _btnErrors_Click(object sender, RoutedEventArgs e)
         {
-            _btnErrors.IsChecked = !_btnErrors.IsChecked;
             RedisplayMessages();
         }
 
         private void _btnWarning_Click(object sender, RoutedEventArgs e)
         {
-            _btnWarnings.IsChecked = !_btnWarnings.IsChecked;
             RedisplayMessages();
         }
 
         private void _btnInfo_Click(object sender, RoutedEventArgs e)
         {
-            _btnInfo.IsChecked = !_btnInfo.IsChecked;
             RedisplayMessages();
         }
 
@@ -70,7 +67,10 @@ namespace Component.OutputPanel.DockPanel
                         Filter = Properties.Resources.SaveOutputFileFilter,
                         Title = Properties.Resources.SaveDialogHeader
                     };
-            dlg.ShowDialog();
+            if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                System.IO.File.WriteAllText(dlg.FileName, new TextRange(_txtOutputPanel.Document.ContentStart, _txtOutputPanel.Document.ContentEnd).Text);
+            }
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Component.OutputPanel.DockPanel
                         // trailing space. Errors are red, warnings blue and info black.
                         switch (ima.MessageType)
                         {
-                            case MessageType.Error:
+                            case MessageType.error:
                                 if (_btnErrors.IsChecked.Value)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",
@@ -136,7 +136,7 @@ namespace Component.OutputPanel.DockPanel
                                     Para = null;
                                 }
                                 break;
-                            case MessageType.Info:
+                            case MessageType.info:
                                 if (_btnInfo.IsChecked == true)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",
@@ -150,7 +150,7 @@ namespace Component.OutputPanel.DockPanel
                                     Para = null;
                                 }
                                 break;
-                            case MessageType.Warning:
+                            case MessageType.warning:
                                 if (_btnWarnings.IsChecked.Value)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",

@@ -166,8 +166,6 @@ namespace Component.ResourceUpdates.DockPanels
             }
             finally
             {
-                this.numberOfResourceDownloads = 0;
-
                 this._btnRefreshUpdates.IsEnabled = true;
                 this._btnApplyUpdates.IsEnabled = true;
             }
