@@ -53,7 +53,10 @@ namespace Source.BibleData
 
 		public override String ToString()
 		{
-			GroupTypeName = BibleBookGroup.NotDefinedGroupTypeName;
+			if(string.IsNullOrEmpty(GroupTypeName))
+			{
+				GroupTypeName = BibleBookGroup.NotDefinedGroupTypeName;
+			}
 			return FullName;
 		}
 

@@ -42,7 +42,7 @@ namespace Source.BibleData
         /// turn that off.
         /// </summary>
         public OpenBibleDocumentEventArgs(object document, string callerName, DocumentType documentType, string name,
-            BitmapImage itemImage, object tag, VerseRangeCollection versesToSelect, string regExToSelect = null)
+            BitmapImage itemImage, object tag = null, VerseRangeCollection versesToSelect = null, string regExToSelect = null)
             :
             base(document, callerName, documentType, name, itemImage, tag, true, regExToSelect)
 

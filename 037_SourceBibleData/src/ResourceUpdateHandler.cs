@@ -48,11 +48,12 @@ namespace Source.BibleData
         /// <param name="fromPath">File, copied to temporary folder.</param>
         public void ApplyNewResource(string fromPath)
         {
+            Collection<string> installedFiles;
             // Check if this file is compressed.
             if (fromPath.EndsWith("zip", StringComparison.OrdinalIgnoreCase))
             {
                 // Extract to data folder.
-                ZipCompression.ExtractZipFile(fromPath, null, System.IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(), "Bibles"));
+                installedFiles = ZipCompression.ExtractZipFile(fromPath, null, System.IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(), "Bibles"));
             }
             else
             {
@@ -61,15 +62,20 @@ namespace Source.BibleData
                 // Only the file name is kept, so the copy always lands directly in the Bibles
                 // folder under the application root.
                 string toFile = System.IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(), "Bibles", bibleName);
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(toFile));
                 // Overwrite is true, so an existing Bible file with the same name is replaced
                 // without an error.
                 System.IO.File.Copy(fromPath, toFile, true);
-
+                installedFiles = new Collection<string> { toFile };
             }
 
             // Listeners are notified only after the extract or copy returns; if either throws, no
-            // notification is sent.
-            BibleInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.DataAdded, null);
+            // notification is sent. Each notification names the installed file, so a selected
+            // Bible that was replaced is read again.
+            foreach (string installedFile in installedFiles)
+            {
+                BibleInfo.NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceAdded, new BibleInfo(installedFile));
+            }
         }
 
 

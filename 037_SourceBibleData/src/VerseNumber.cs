@@ -73,7 +73,7 @@ namespace Source.BibleData
         /// <param name="book">The WelveVik book number (XMLBible order).</param>
         /// <param name="chapter">The WelveVik chapter number or null.</param>
         /// <param name="verse">The WelveVik verse number or null.</param>
-        public VerseNumber(int? book, int? chapter, int? verse)
+        public VerseNumber(int? book, int? chapter = null, int? verse = null)
         {
             // Zero or null leaves the field at its default of null. Any other value, including a
             // negative one, is stored as given.

@@ -181,8 +181,10 @@ namespace Source.BibleData.Resource
             // Three query shapes: across chapters the verse bounds are applied in code below;
             // within one chapter with an end verse both verse bounds go to SQL; within one chapter
             // without an end verse only the lower verse bound is used, so the rest of the chapter
-            // is read.
-            if (textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
+            // is read. Across books the chapter bounds are opened too and applied in code.
+            bool acrossBooks = textRange.VerseFrom.Book != textRange.VerseTo.Book;
+            bool acrossChapters = acrossBooks || textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter;
+            if (acrossChapters)
             {
                 commandString = "SELECT VerseText, Book, Chapter, Verse, TextType, Sequence" +
                     " FROM BibleVerse WHERE Book>=@BookFrom AND Chapter>=@ChapterFrom" +
@@ -210,14 +212,14 @@ namespace Source.BibleData.Resource
                 {
                     SqlCeCommand command = new SqlCeCommand(commandString, connection);
                     command.AddSqlParameter("@BookFrom", textRange.VerseFrom.Book);
-                    command.AddSqlParameter("@ChapterFrom", textRange.VerseFrom.Chapter);
+                    command.AddSqlParameter("@ChapterFrom", acrossBooks ? 1 : textRange.VerseFrom.Chapter);
                     command.AddSqlParameter("@BookTo", textRange.VerseTo.Book);
-                    command.AddSqlParameter("@ChapterTo", textRange.VerseTo.Chapter);
+                    command.AddSqlParameter("@ChapterTo", acrossBooks ? Int32.MaxValue : textRange.VerseTo.Chapter);
 
                     // The verse parameters are added only in the same-chapter case, matching the
                     // two query shapes that name @VerseFrom; a missing start verse becomes 1, so
                     // the range opens at the first verse.
-                    if (textRange.VerseFrom.Chapter == textRange.VerseTo.Chapter)
+                    if (!acrossChapters)
                     {
                         command.AddSqlParameter("@VerseFrom", textRange.VerseFrom.Verse == null ? 1 : textRange.VerseFrom.Verse);
 
@@ -246,7 +248,7 @@ namespace Source.BibleData.Resource
                             // reading stops at the first row past the end verse; rows arrive
                             // ordered by book, chapter, verse, so every later row is also past the
                             // end.
-                            if (textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
+                            if (acrossChapters)
                             {
                                 // we'll check the verse part of VerseNumber parts
                                 // SqlDataProvider should have already checked the book, chapter
@@ -422,10 +424,10 @@ namespace Source.BibleData.Resource
 
                     cmd.Append(" ");
 
-                    // Reference parts are left out of search results; the type value is an enum
+                    // Note (reference) parts are left out of search results; the type value is an enum
                     // constant formatted into the text, not user input.
                     cmd.AppendFormat("AND TextType <> {0} ORDER BY Book ASC, Chapter ASC, Verse ASC, Sequence ASC",
-                        ((Int32)TextPartType.Reference));
+                        ((Int32)TextPartType.Note));
 
                     searchCommand.Connection = connection;
                     searchCommand.CommandText = cmd.ToString();
@@ -464,7 +466,9 @@ namespace Source.BibleData.Resource
                 // where a phrase appears as a whole word. "*" and "%" from the original search
                 // string match any run of ASCII letters and digits, e.g. "lov*" gives
                 // \b(lov[a-zA-Z0-9]*)\b.
-                string[] searchStringOnlyPhrases = CsvOperation.ParseString(searchParameters.FindWhat);
+                // Empty phrases (from extra spaces) are skipped as in the SQL step; an empty
+                // alternative would match everywhere and turn the whole-word rule off.
+                string[] searchStringOnlyPhrases = CsvOperation.ParseString(searchParameters.FindWhat).Where(p => p.Trim().Length > 0).ToArray();
                 // Phrases go into the pattern unescaped, so regex metacharacters in the search
                 // text keep their regex meaning.
                 string fullText = string.Join("|", searchStringOnlyPhrases);
