@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Bible.Common;
 using Bible.Common.Actions;
+using Source.BibleData;
 
 namespace Bible.Controls
 {
@@ -101,6 +105,98 @@ namespace Bible.Controls
             {
                 string number = match.Value;
                 return new OpenDocumentEventArgs(number, CallerName, DocumentType.Phrase, number, null);
+            });
+        }
+
+        /// <summary>
+        /// Turns each readable Bible reference into a link that opens the Bible view there. The
+        /// references are those that VerseNumber and VerseRange write: "&lt;book&gt; 3", "&lt;book&gt; 3:16",
+        /// "&lt;book&gt; 3:16 - 18", "&lt;book&gt; 3:16 - 4:2" or "&lt;book&gt; 3:16 - &lt;book&gt; 4:2", with the full or
+        /// short book names of the leading translation and the "ChapterVerseSeparator" setting
+        /// (":" when it is not set). Without a selected Bible nothing changes.
+        /// </summary>
+        public void ApplyBibleReferenceLinks()
+        {
+            Collection<BibleInfo> bibles = CommonFunctions.GetObjectFromSettingsBucket<Collection<BibleInfo>>("SelectedBibles");
+            if (bibles == null || bibles.Count == 0 || bibles[0] == null || bibles[0].BibleBooks == null)
+            {
+                return;
+            }
+            Collection<BibleBook> books = bibles[0].BibleBooks;
+            string separator = CommonFunctions.GetObjectFromSettingsBucket<string>("ChapterVerseSeparator");
+            if (string.IsNullOrEmpty(separator))
+            {
+                separator = ":";
+            }
+
+            // Book number (1-based, as VerseNumber reads books[Book - 1]) by full and short name.
+            Dictionary<string, int> bookNumbers = new Dictionary<string, int>();
+            for (int i = 0; i < books.Count; i++)
+            {
+                if (books[i] == null)
+                {
+                    continue;
+                }
+                foreach (string name in new[] { books[i].FullName, books[i].ShortName })
+                {
+                    if (string.IsNullOrWhiteSpace(name) == false && bookNumbers.ContainsKey(name.Trim()) == false)
+                    {
+                        bookNumbers.Add(name.Trim(), i + 1);
+                    }
+                }
+            }
+            if (bookNumbers.Count == 0)
+            {
+                return;
+            }
+
+            // Longer names first, so "1 John" is not read as "John".
+            string names = string.Join("|", bookNumbers.Keys.OrderByDescending(n => n.Length).Select(n => Regex.Escape(n)));
+            string sep = Regex.Escape(separator);
+            Regex referenceRegEx = new Regex(
+                @"(?<!\w)(?<book>" + names + @")[ \u00A0]+(?<chapter>\d{1,3})(?:" + sep + @"(?<verse>\d{1,3}))?" +
+                @"(?:[ \u00A0]*-[ \u00A0]*(?:(?<book2>" + names + @")[ \u00A0]+)?(?<chapter2>\d{1,3})(?:" + sep + @"(?<verse2>\d{1,3}))?)?(?!\d)");
+
+            ApplyLinks(referenceRegEx, match =>
+            {
+                int book = bookNumbers[match.Groups["book"].Value];
+                int chapter = int.Parse(match.Groups["chapter"].Value);
+                int? verse = match.Groups["verse"].Success ? int.Parse(match.Groups["verse"].Value) : (int?)null;
+                if (chapter == 0 || (books[book - 1].ChapterCount > 0 && chapter > books[book - 1].ChapterCount))
+                {
+                    return null;
+                }
+                VerseNumber from = new VerseNumber(book, chapter, verse);
+                VerseNumber to = from;
+                if (match.Groups["chapter2"].Success)
+                {
+                    int number = int.Parse(match.Groups["chapter2"].Value);
+                    int? verse2 = match.Groups["verse2"].Success ? int.Parse(match.Groups["verse2"].Value) : (int?)null;
+                    if (match.Groups["book2"].Success)
+                    {
+                        to = new VerseNumber(bookNumbers[match.Groups["book2"].Value], number, verse2);
+                    }
+                    else if (verse2 != null)
+                    {
+                        to = new VerseNumber(book, number, verse2);
+                    }
+                    else if (verse != null)
+                    {
+                        // "3:16 - 18": the end is a verse of the same chapter.
+                        to = new VerseNumber(book, chapter, number);
+                    }
+                    else
+                    {
+                        to = new VerseNumber(book, number, null);
+                    }
+                }
+                // A verse reference selects its verses; a chapter reference selects none.
+                VerseRangeCollection versesToSelect = new VerseRangeCollection();
+                if (verse != null)
+                {
+                    versesToSelect.Add(new VerseRange(from, to));
+                }
+                return new OpenBibleDocumentEventArgs(from, CallerName, DocumentType.Bible, match.Value, null, null, versesToSelect);
             });
         }
 
