@@ -17,23 +17,22 @@ namespace Source.BibleData
         }
 
         /// <summary>
-        /// Splits on '-' and ';' into a flat list and pairs up neighbours, so "a-b;c-d" gives
-        /// ranges a-b and c-d. One part gives a single verse. A lone verse among ranges, or an odd
-        /// count such as three parts, breaks the pairing or overruns the array.
+        /// Splits on ';' into ranges and each range on '-', so "a-b;c" gives range a-b and the
+        /// single verse c, as ToString writes them.
         /// </summary>
         public VerseRangeCollection(string ranges)
         {
-            var strRanges = ranges.Split(new[] { '-', ';' });
-            if (strRanges.Length == 1)
+            foreach (var strRange in ranges.Split(';'))
             {
-                var number = new VerseNumber(strRanges[0]);
-                Add(new VerseRange(number));
-            }
-            else
-            {
-                for (var i = 0; i < strRanges.Length; i += 2)
+                var ends = strRange.Split('-');
+                if (ends.Length == 1)
                 {
-                    Add(new VerseRange(strRanges[i], strRanges[i + 1]));
+                    var number = new VerseNumber(ends[0]);
+                    Add(new VerseRange(number));
+                }
+                else
+                {
+                    Add(new VerseRange(ends[0], ends[1]));
                 }
             }
         }
