@@ -293,7 +293,7 @@ namespace Component.BookView {
             // Sequence 1 on row 0 asks the host to place this strip first in the top row.
             aStrip = new Bible.Module.Common.Plugin.Commands.CommandStrip {Name = Component.BookView.Properties.Resources.BookViewToolsName, LocationDesiredSequence = 1, LocationDesiredRow = 0};
             _toolStrips.Add(aStrip);
-            aStrip.ToolGroupType = Bible.Module.Common.Plugin.Commands.ToolGroupType.LeftAligned;
+            aStrip.ToolGroupType = Bible.Module.Common.Plugin.Commands.ToolGroupType.Books;
             aStrip.ToolGroups = new System.Collections.ObjectModel.Collection<Bible.Module.Common.Plugin.Commands.ToolGroup>();
             tGrp = new Bible.Module.Common.Plugin.Commands.ToolGroup {Name = Component.BookView.Properties.Resources.NewViewToolGroupName};
             aStrip.ToolGroups.Add(tGrp);
@@ -305,7 +305,7 @@ namespace Component.BookView {
             tgiNewView.DynamicButtonDescription = new Bible.Module.Common.Plugin.Commands.ToolButtonDefinition();
             tgiNewView.DynamicButtonDescription.Width = 50;
             tgiNewView.DynamicButtonDescription.ImagePosition = Bible.Module.Common.Plugin.Commands.ButtonImagePosition.Right;
-            tgiNewView.DynamicButtonDescription.PartVisibility = Bible.Module.Common.Plugin.Commands.ButtonPartVisibility.Both;
+            tgiNewView.DynamicButtonDescription.PartVisibility = Bible.Module.Common.Plugin.Commands.ButtonPartVisibility.ImageAndText;
             tgiNewView.DynamicButtonDescription.IsToggleable = false;
             tgiNewView.DynamicButtonDescription.Header = Component.BookView.Properties.Resources.ButtonHeaderNewBookView;
             tgiNewView.ToolTip = Component.BookView.Properties.Resources.ButtonHeaderNewBookViewToolTip;
@@ -341,9 +341,9 @@ namespace Component.BookView {
             aStrip.LocalConfiguration.DesiredHeight = 620;
             aStrip.LocalConfiguration.DesiredWidth = 620;
             aStrip.LocalConfiguration.HelpImage = null;
-            // One configuration per individual document: the dialog pages are built when the strip
-            // is created.
-            aStrip.LocalConfiguration.ConfigurationFor = Bible.Module.Common.Plugin.Configuration.ConfigurationForType.OnePerIndividualDocument;
+            // The configuration of this strip: the dialog pages are built when the strip is
+            // created.
+            aStrip.LocalConfiguration.ConfigurationFor = Bible.Module.Common.Plugin.Configuration.ConfigurationForType.CurrentCommandGroup;
             // Reading ConfigurationPages builds a fresh BookViewConfig and replaces the cached
             // collection on every access.
             aStrip.LocalConfiguration.ConfigurationPages = ConfigurationPages;
@@ -382,13 +382,13 @@ namespace Component.BookView {
         }
 
         public void MessengerOpenDocument_OpenDocument(object sender, Bible.Common.Actions.OpenDocumentEventArgs oa) {
-            // Only Bible text documents are handled; all other document types are ignored.
-            if ((oa.Type == Bible.Common.Actions.DocumentType.BibleText)) {
+            // Only book documents are handled; all other document types are ignored.
+            if ((oa.Type == Bible.Common.Actions.DocumentType.Book)) {
                 try {
-                    // The cast throws for a BibleText document that is not a BookLocation; the
+                    // The cast throws for a Book document that is not a BookLocation; the
                     // catch reports it as a message instead of letting it reach the publisher.
                     string bookText = ((Source.BookData.BookLocation)oa.Document).GetBookInfo().Title;
-                    Bible.Common.Actions.MessengerInfoMessage.SendMessage(this, (Component.BookView.Properties.Resources.OpenMessageText + (" " + bookText)), Bible.Common.Actions.MessageType.Information);
+                    Bible.Common.Actions.MessengerInfoMessage.SendMessage(this, (Component.BookView.Properties.Resources.OpenMessageText + (" " + bookText)), Bible.Common.Actions.MessageType.info);
                     // The panel is shown before the text is pushed, so a container exists to
                     // receive it.
                     CreateOrShowHideView(true);
@@ -428,9 +428,10 @@ namespace Component.BookView {
         }
 
         private bool WriteConfiguration(string filename) {
-            // Throws NullReferenceException when no view plugin was loaded, because
-            // _currentViewType is then null; this happens before the try block.
-            this.BookViewConfiguration.DefaultViewType = _currentViewType.ToString();
+            // With no view plugin loaded _currentViewType is null and the saved type is kept.
+            if ((_currentViewType != null)) {
+                this.BookViewConfiguration.DefaultViewType = _currentViewType.ToString();
+            }
             try {
                 // StreamWriter overwrites any existing file; a failure is reported and the method
                 // returns false instead of throwing.

@@ -19,7 +19,6 @@ using Bible.Common.Actions;
 using Bible.Controls;
 using Bible.Controls.RTFtools;
 using Bible.Module.Common;
-using Bible.Module.Common.Messenger;
 using Bible.Module.Common.Plugin.CommonCommands;
 using Component.BookView.Objects;
 using Component.BookView.StandardView.Properties;
@@ -44,7 +43,7 @@ namespace Component.BookView.StandardView
         {
             get
             {
-                return Resources.ComponentViewName;
+                return Properties.Resources.ComponentViewName;
             }
         }
 
@@ -61,7 +60,7 @@ namespace Component.BookView.StandardView
         {
             get
             {
-                return Resources.ModuleAuthor;
+                return Properties.Resources.ModuleAuthor;
             }
         }
 
@@ -69,7 +68,7 @@ namespace Component.BookView.StandardView
         {
             get
             {
-                return Resources.ModuleDescription;
+                return Properties.Resources.ModuleDescription;
             }
         }
 
@@ -77,7 +76,7 @@ namespace Component.BookView.StandardView
         {
             get
             {
-                return CommonFunctions.GetImage(Resources.BookView16);
+                return CommonFunctions.GetImage(Properties.Resources.BookView16);
             }
         }
 
@@ -85,7 +84,7 @@ namespace Component.BookView.StandardView
         {
             get
             {
-                return CommonFunctions.GetImage(Resources.BookView32);
+                return CommonFunctions.GetImage(Properties.Resources.BookView32);
             }
         }
 
@@ -114,20 +113,20 @@ namespace Component.BookView.StandardView
                     _viewPanelShowHide.DynamicButtonDescription = new Bible.Module.Common.Plugin.Commands.ToolButtonDefinition();
                     _viewPanelShowHide.DynamicButtonDescription.Width = 50.0;
                     _viewPanelShowHide.DynamicButtonDescription.ImagePosition = Bible.Module.Common.Plugin.Commands.ButtonImagePosition.Top ;
-                    _viewPanelShowHide.DynamicButtonDescription.PartVisibility = Bible.Module.Common.Plugin.Commands.ButtonPartVisibility.Both ;
+                    _viewPanelShowHide.DynamicButtonDescription.PartVisibility = Bible.Module.Common.Plugin.Commands.ButtonPartVisibility.ImageAndText ;
                     _viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
-                    _viewPanelShowHide.DynamicButtonDescription.Header = Resources.ButtonViewName;
-                    _viewPanelShowHide.ToolTip = Resources.ButtonViewTooltip;
+                    _viewPanelShowHide.DynamicButtonDescription.Header = Properties.Resources.ButtonViewName;
+                    _viewPanelShowHide.ToolTip = Properties.Resources.ButtonViewTooltip;
                     _viewPanelShowHide.DynamicButtonDescription.UniqueName = INTERLINEAR_BUTTON_NAME;
 
                     _viewPanelShowHide.DynamicButtonDescription.Image = new System.Windows.Controls.Image();
                     _viewPanelShowHide.DynamicButtonDescription.Image.BeginInit();
-                    _viewPanelShowHide.DynamicButtonDescription.Image.Source = CommonFunctions.GetImage(Resources.BookView16);
+                    _viewPanelShowHide.DynamicButtonDescription.Image.Source = CommonFunctions.GetImage(Properties.Resources.BookView16);
                     _viewPanelShowHide.DynamicButtonDescription.Image.EndInit();
 
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage = new System.Windows.Controls.Image();
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage.BeginInit();
-                    _viewPanelShowHide.DynamicButtonDescription.LargeImage.Source = CommonFunctions.GetImage(Resources.BookView32);
+                    _viewPanelShowHide.DynamicButtonDescription.LargeImage.Source = CommonFunctions.GetImage(Properties.Resources.BookView32);
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage.EndInit();
                 }
 
@@ -334,7 +333,7 @@ namespace Component.BookView.StandardView
                                                                                              textParagraph.Padding = new Thickness(0, 7, 0, 5);
                                                                                              break;
 
-                                                                                         case BookTextType.Normal:
+                                                                                         case BookTextType.ParagraphText:
                                                                                          default:
 
                                                                                              // The verse matching the requested location gets the
@@ -401,10 +400,14 @@ namespace Component.BookView.StandardView
                                                                              finally
                                                                              {
                                                                                  // Scrolling runs even when building failed, and only
-                                                                                 // when a paragraph number is set.
+                                                                                 // when a paragraph number is set. It is posted at
+                                                                                 // Background priority, after the new document has been
+                                                                                 // laid out: before that GetCharacterRect gives an
+                                                                                 // empty rect and the view would go to the end.
                                                                                  if (_viewDisplayArgs.TheBookLocation.ParagraphNumber != null)
                                                                                  {
-                                                                                     ScrollToverse(_viewDisplayArgs.TheBookLocation);
+                                                                                     BookLocation scrollLocation = _viewDisplayArgs.TheBookLocation;
+                                                                                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => ScrollToverse(scrollLocation)));
                                                                                  }
 
                                                                                  _rtfBookView.EndInit();
@@ -667,14 +670,14 @@ namespace Component.BookView.StandardView
 
         private void _rtfBookView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // Only short selections, under 100 characters, are opened as a Bible link, with the
-            // selected text as both title and content.
+            // Only short selections, under 100 characters, are sent as a phrase to look up, with
+            // the selected text as both title and content.
             if (this._rtfBookView.Selection.Text.Length < 100)
             {
                 MessengerOpenDocument.Open(this,
                                            new OpenDocumentEventArgs(this._rtfBookView.Selection.Text,
                                                                      ModuleName,
-                                                                     DocumentType.BibleLink,
+                                                                     DocumentType.Phrase,
                                                                      this._rtfBookView.Selection.Text,
                                                                      ModuleImage));
             }
@@ -726,7 +729,7 @@ namespace Component.BookView.StandardView
                 bookInfo = this._viewDisplayArguments.TheBookLocation.GetBookInfo();
                 languageShortId = bookInfo.Language;
                 extensionParameter = this._viewDisplayArguments.TheBookLocation;
-                documentType = DocumentType.BookLocation;
+                documentType = DocumentType.Book;
                 selectedText = currentSelection.Text;
             }
 
@@ -748,7 +751,7 @@ namespace Component.BookView.StandardView
                                                       documentType,
                                                       languageShortId,
                                                       bookInfo,
-                                                      CommandToExtendType.ContextMenu);
+                                                      CommandToExtendType.Menu);
 
                 MessengerExtendCommand.SendExtendCommand("StandardView",
                                                          args);
@@ -815,7 +818,7 @@ namespace Component.BookView.StandardView
         {
             return new ExecuteCommandResponse(true,
                                                this._rtfBookView,
-                                               ContentType.FormatedTextWithFlags,
+                                               ContentType.RtfControl,
                                                this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) + ".rtf");
         }
 
@@ -823,7 +826,7 @@ namespace Component.BookView.StandardView
         {
             return new ExecuteCommandResponse(true,
                                               this._rtfBookView,
-                                              ContentType.FormatedTextWithFlags,
+                                              ContentType.RtfControl,
                                               String.IsNullOrEmpty(this._rtfBookView.FileName) ? this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) : this._rtfBookView.FileName);
         }
 

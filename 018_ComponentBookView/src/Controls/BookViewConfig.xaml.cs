@@ -181,8 +181,8 @@ namespace Component.BookView.Controls
                     case Source.BookData.BookTextType.ChapterTitle:
                         paragraph.Inlines.Add(PrepareRun(el.Value, _tempDisplayConfiguration.ChapterTitleFont));
                         break;
-                    case Source.BookData.BookTextType.MainPageText:
-                        // MainPageText is drawn with the chapter info font.
+                    case Source.BookData.BookTextType.InfoText:
+                        // InfoText is drawn with the chapter info font.
                         paragraph.Inlines.Add(PrepareRun(el.Value, _tempDisplayConfiguration.ChapterInfoTextFont));
                         break;
                     case Source.BookData.BookTextType.ParagraphTitleLevel1:
@@ -191,7 +191,7 @@ namespace Component.BookView.Controls
                     case Source.BookData.BookTextType.ParagraphTitleLevel2:
                         paragraph.Inlines.Add(PrepareRun(el.Value, _tempDisplayConfiguration.ParagraphTitleLevel2Font));
                         break;
-                    case Source.BookData.BookTextType.MainPageNumber:
+                    case Source.BookData.BookTextType.ParagraphText:
                     default:
                         if (selected)
                         {
