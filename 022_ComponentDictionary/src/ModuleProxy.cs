@@ -126,8 +126,8 @@ namespace Component.Dictionary
                         DynamicButtonDescription = new ToolButtonDefinition()
                         {
                             Width = 60,
-                            ImagePosition = ButtonImagePosition.Above,
-                            PartVisibility = ButtonPartVisibility.Image_And_Text,
+                            ImagePosition = ButtonImagePosition.Top,
+                            PartVisibility = ButtonPartVisibility.ImageAndText,
                             IsToggleable = true,
                             Header = Resources.ButtonHeader,
                             UniqueName = DICTIONARY_PANEL_NAME,
@@ -247,7 +247,7 @@ namespace Component.Dictionary
                 tabImage.EndInit();
 
                 DockPanelShowHide(this, new PanelCreationEventArgs
-                    (_dictionaryPanel, makeVisible, Resources.TabName, tabImage, AllowDockType.OnlyDockableInOneGroup, DICTIONARY_PANEL_NAME));
+                    (_dictionaryPanel, makeVisible, Resources.TabName, tabImage, AllowDockType.Right, DICTIONARY_PANEL_NAME));
             }
         }
 
@@ -276,20 +276,23 @@ namespace Component.Dictionary
             // requests stops each found entry from echoing back and reopening.
             if (!sender.Equals(this))
             {
-                if (e.Type == Bible.Common.Actions.DocumentType.Dictionary || e.Type == Bible.Common.Actions.DocumentType.StrongDictionary)
+                if (e.Type == Bible.Common.Actions.DocumentType.DictionaryEntry || e.Type == Bible.Common.Actions.DocumentType.Phrase)
                  {
                     // is SearchResultDictionary?
-                    if (e is OpenDictionaryDocumentEventArgs && e.Type == Bible.Common.Actions.DocumentType.Dictionary)
+                    if (e is OpenDictionaryDocumentEventArgs && e.Type == Bible.Common.Actions.DocumentType.DictionaryEntry)
                     {
-                        // A Dictionary request is only honoured when it comes as
+                        // A DictionaryEntry request is only honoured when it comes as
                         // OpenDictionaryDocumentEventArgs. The document is cast with "as", so a
-                        // non-DictionaryDocument arrives as null.
+                        // non-DictionaryDocument arrives as null. The panel is created and shown
+                        // first, so a request also works before the panel was ever opened.
+                        CreateOrShowHideView(true);
                         _dictionaryPanel.OpenDictionaryAndSetEntry(e.Document as DictionaryDocument);
                     }
-                    else if (e.Document is string && e.Type == Bible.Common.Actions.DocumentType.StrongDictionary)
+                    else if (e.Document is string && e.Type == Bible.Common.Actions.DocumentType.Phrase)
                     {
-                        // A StrongDictionary request carries the entry as a plain string, which is
+                        // A Phrase request carries the entry as a plain string, which is
                         // wrapped in a DictionaryDocument built from that string alone.
+                        CreateOrShowHideView(true);
                         _dictionaryPanel.OpenDictionaryAndSetEntry(new DictionaryDocument((string)e.Document));
                     }
                  }
@@ -329,7 +332,7 @@ namespace Component.Dictionary
                 // send info message to all subscribers
                 MessengerInfoMessage.SendMessage(this,
                     string.Format(Resources.RequestedEntryFoundInDictionaryMessage, e.DictionaryDoc.EntryName, e.DictionaryDoc.DictionaryName),
-                    MessageType.Confirmation);
+                    MessageType.info);
 
                 // EntryFound is always true inside this branch, so SendOpenEvent alone decides.
                 // The panel always passes true, so every found entry is broadcast, and the sender
@@ -338,9 +341,9 @@ namespace Component.Dictionary
                 {
                     // send OpenDocument event to all subscribers
                     MessengerOpenDocument.Open(this, 
-                        new OpenDocumentEventArgs(e.DictionaryDoc,
+                        new OpenDictionaryDocumentEventArgs(e.DictionaryDoc,
                             ModuleName, 
-                            DocumentType.Dictionary, e.DictionaryDoc.ToString(), 
+                            e.DictionaryDoc.ToString(), 
                             ModuleImage));
                 }
             }
@@ -349,7 +352,7 @@ namespace Component.Dictionary
                 // send notification about no search result to all subscribers
                 MessengerInfoMessage.SendMessage(this,
                     string.Format(Resources.RequestedEntryCouldNoteBeLocatedMessage, e.DictionaryDoc.EntryName),
-                    MessageType.Error);
+                    MessageType.error);
             }
         }
         #endregion // Private Methods

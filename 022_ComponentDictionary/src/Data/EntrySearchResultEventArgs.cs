@@ -40,12 +40,12 @@ namespace Component.Dictionary.Data
 
         #region Constructor
         /// <summary>
-        /// Always builds a new DictionaryDocument from the two names. The panel passes its
-        /// dictionary combo text here, which is the Title shown in the list rather than a Code.
+        /// Always builds a new DictionaryDocument from the two names. The panel passes the Code
+        /// of its selected dictionary here, which is what DictionaryDocument matches on.
         /// </summary>
         internal EntrySearchResultEventArgs(string dictionaryName, string entryName, bool entryFound, bool sendOpenEvent)
         {
-            DictionaryDoc = new DictionaryDocument(dictionaryName, entryName);
+            DictionaryDoc = new DictionaryDocument(entryName, dictionaryName);
             // EntryFound and SendOpenEvent are fixed once constructed. DictionaryDoc can still be
             // replaced by a handler.
             EntryFound = entryFound;

@@ -11,7 +11,6 @@ using Component.Dictionary.Properties;
 using Bible.Common;
 using System.Collections.ObjectModel;
 using Bible.Common.Actions;
-using Bible.Common.Extensions;
 using System.Windows.Threading;
 using Bible.Controls;
 using System.IO.Packaging;
@@ -74,7 +73,7 @@ namespace Component.Dictionary.DockPanels
 
             if (information != null)
             {
-                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format(Properties.Resources.SelectedDictionaryMessage, information.Title), MessageType.Confirmation);
+                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format(Properties.Resources.SelectedDictionaryMessage, information.Title), MessageType.info);
 
                 // Clearing ItemsSource clears the entry selection. That raises its
                 // SelectionChanged, which empties the explanation and disables Detach before the
@@ -142,8 +141,8 @@ namespace Component.Dictionary.DockPanels
                             else
                                 _cmbDictionary.ItemsSource = dictionaries;
 
-                            // With Title as the display member, the combo Text is the Title. That
-                            // Text is what search results report as the dictionary name.
+                            // With Title as the display member, the combo Text is the Title. Search
+                            // results report the selected dictionary's Code instead.
                             _cmbDictionary.DisplayMemberPath = "Title";
                         }
                         catch (Exception ex)
@@ -291,11 +290,11 @@ namespace Component.Dictionary.DockPanels
                     //Send message, that entry has been found
                     if (SearchResult != null)
                     {
-                        // The dictionary name sent is the combo Text, which is the Title.
+                        // The dictionary name sent is the selected dictionary's Code.
                         // SendOpenEvent is always true, so each shown entry is broadcast by the
                         // module.
                         SearchResult(this, new EntrySearchResultEventArgs(
-                            _cmbDictionary.Text,
+                            information.Code,
                             name,
                             !string.IsNullOrEmpty(entryExpl),
 		                    /*SendOpenEvent*/true));
