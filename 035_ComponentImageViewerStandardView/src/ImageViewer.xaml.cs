@@ -17,7 +17,6 @@ using System.Resources;
 
 using Bible.Common;
 using Bible.Common.Actions;
-using Bible.Common.Extensions;
 using Bible.Module.Common.Plugin.Commands;
 using Bible.Module.Common.Plugin;
 
