@@ -113,8 +113,8 @@ namespace Component.BibleManager
                     CommandToolItem buttonShowPanel = new CommandToolItem();
                     buttonShowPanel.DynamicButtonDescription = new ToolButtonDefinition();
                     buttonShowPanel.DynamicButtonDescription.Width = 50;
-                    buttonShowPanel.DynamicButtonDescription.ImagePosition = ButtonImagePosition.OnLeftTopCornerOfButton;
-                    buttonShowPanel.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IsVisible;
+                    buttonShowPanel.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+                    buttonShowPanel.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     
                     buttonShowPanel.DynamicButtonDescription.IsToggleable = true; // true for a check box 
                     buttonShowPanel.DynamicButtonDescription.Header = Properties.Resources.ButtonHeader;
@@ -152,7 +152,7 @@ namespace Component.BibleManager
             toolStrip.LocationDesiredSequence = 1;
             toolStrip.LocationDesiredRow = 0;
             _toolStrips.Add(toolStrip);
-            toolStrip.ToolGroupType = ToolGroupType.CascadeCheckBoxes;
+            toolStrip.ToolGroupType = ToolGroupType.Bible;
             
             toolStrip.ToolGroups = new Collection<ToolGroup>();
             ToolGroup tgBibleTranslations = new ToolGroup() { Name = Properties.Resources.BibleManagerVersionSelectionGroup };
@@ -162,8 +162,8 @@ namespace Component.BibleManager
             CommandToolItem ctiSelectTranslation = new CommandToolItem();
             ctiSelectTranslation.DynamicButtonDescription = new ToolButtonDefinition();
             ctiSelectTranslation.DynamicButtonDescription.Width = 50;
-            ctiSelectTranslation.DynamicButtonDescription.ImagePosition = ButtonImagePosition.OnLeftTopCornerOfButton;
-            ctiSelectTranslation.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IsVisible;
+            ctiSelectTranslation.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+            ctiSelectTranslation.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
             
             ctiSelectTranslation.DynamicButtonDescription.IsToggleable = false;
             ctiSelectTranslation.DynamicButtonDescription.Header = Properties.Resources.SelectBibles;
@@ -255,7 +255,7 @@ namespace Component.BibleManager
         {
             // Skips its own broadcasts, so opening a passage from the explorer does not loop back
             // into SelectNode.
-            if (sender != this && oa.Type == DocumentType.BibleLocation)
+            if (sender != this && oa.Type == DocumentType.Bible)
             {
                 VerseNumber vn = oa.Document as VerseNumber;
                 if (vn != null && BibleExplorer != null)
@@ -284,19 +284,19 @@ namespace Component.BibleManager
                     string linkedCaption = "??";
                     if (SelectedBibles.Count()>0)
                     {
-                        MessengerInfoMessage.SendMessage(this, System.String.Format(Properties.Resources.OpenBibleLocationText, e.CurrentCode.ToString(false)), Bible.Common.Actions.MessageType.URLInformational); 
+                        MessengerInfoMessage.SendMessage(this, System.String.Format(Properties.Resources.OpenBibleLocationText, e.CurrentCode.ToString(false)), Bible.Common.Actions.MessageType.info); 
                         // Example: a first selected Title "X" and verse text "Y" give the caption
                         // "X, Y".
                         linkedCaption = String.Format("{0}, {1}", SelectedBibles[0].Title, e.CurrentCode.ToString(false)); 
                     }
                     else
                     {
-                        MessengerInfoMessage.SendMessage(this, System.String.Format(Properties.Resources.OpenBibleLocationText, ""), Bible.Common.Actions.MessageType.URLInformational); 
+                        MessengerInfoMessage.SendMessage(this, System.String.Format(Properties.Resources.OpenBibleLocationText, ""), Bible.Common.Actions.MessageType.info); 
                     }
 
                     // for those who understand only biblemanager and case no one receives this event :) 
                     MessengerOpenDocument.Open(this, new OpenBibleDocumentEventArgs(e.CurrentCode, ModuleName,
-                            DocumentType.BibleLocation, linkedCaption, ModuleImage));
+                            DocumentType.Bible, linkedCaption, ModuleImage));
                 }
             }
         }
@@ -413,7 +413,7 @@ namespace Component.BibleManager
 
                 image.EndInit(); 
 
-                DockPanelShowHide.Invoke(this, new PanelCreationEventArgs((Control)BibleExplorer, makeVisible, Properties.Resources.TabName, image, AllowDockType.AnchorableOnly, 
+                DockPanelShowHide.Invoke(this, new PanelCreationEventArgs((Control)BibleExplorer, makeVisible, Properties.Resources.TabName, image, AllowDockType.Left, 
                     BIBLEMANAGER_PANEL_NAME));
             }
         }

@@ -94,9 +94,9 @@ namespace Component.BibleManager.DockPanel
 
             _tvBibleBooks.ItemsSource = BibleNodes;
 
-            _bibleSection = CommonFunctions.GetImage(Resources.Folder16);
-            _bibleBook = CommonFunctions.GetImage(Resources.Book16);
-            _bibleChapter = CommonFunctions.GetImage(Resources.Text16);
+            _bibleSection = CommonFunctions.GetImage(Properties.Resources.Folder16);
+            _bibleBook = CommonFunctions.GetImage(Properties.Resources.Book16);
+            _bibleChapter = CommonFunctions.GetImage(Properties.Resources.Text16);
         }
 
         #region Additional functions

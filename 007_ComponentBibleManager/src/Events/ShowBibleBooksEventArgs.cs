@@ -22,4 +22,7 @@ namespace Component.BibleManager.Events
        }
     }
 
+    #region Event delegates
+    public delegate void ShowBibleBooksEventHandler(object sender, ShowBibleBooksEventArgs e);
+    #endregion
 }

@@ -18,7 +18,7 @@ namespace Component.BibleManager.Forms
         public FrmBiblesSelection()
         {
             InitializeComponent();
-            Title = Resources.SelectTranslationWindowTitle;
+            Title = Properties.Resources.SelectTranslationWindowTitle;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -30,10 +30,10 @@ namespace Component.BibleManager.Forms
         public BookLayoutEditor()
         {
             InitializeComponent();
-            Title = Resources.BookLayoutEditorWindowTitle;
+            Title = Properties.Resources.BookLayoutEditorWindowTitle;
 
-            _bibleSection = CommonFunctions.GetImage( Resources.Folder16 );
-            _bibleBook = CommonFunctions.GetImage( Resources.Book16 );
+            _bibleSection = CommonFunctions.GetImage( Properties.Resources.Folder16 );
+            _bibleBook = CommonFunctions.GetImage( Properties.Resources.Book16 );
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -79,7 +79,7 @@ namespace Component.BibleManager.Forms
 
         private void _btnAddNode_Click(object sender, RoutedEventArgs e)
         {
-            var nameEditor = new NameEditor { Owner = this, LabelName = Resources.BookLayoutEditorNewGroupNodeDefaultName};
+            var nameEditor = new NameEditor { Owner = this, LabelName = Properties.Resources.BookLayoutEditorNewGroupNodeDefaultName};
             BibleNode bibleNode;
 
             if (nameEditor.ShowDialog() == true)
@@ -148,7 +148,7 @@ namespace Component.BibleManager.Forms
 
         private void _btnAddCategory_Click(object sender, RoutedEventArgs e)
         {
-            var nameEditor = new NameEditor { Owner = this, LabelName = Resources.BookLayoutEditorNewCategoryNodeDefaultName };
+            var nameEditor = new NameEditor { Owner = this, LabelName = Properties.Resources.BookLayoutEditorNewCategoryNodeDefaultName };
 
             if( nameEditor.ShowDialog() == true )  
             {
@@ -459,7 +459,7 @@ namespace Component.BibleManager.Forms
                             // A book the layout names but the translation lacks gets a placeholder
                             // node labelled with its code, so it is kept when the layout is saved
                             // again.
-                            var foundBook = new BibleNode( new VerseNumber( item.Value ), string.Format(Resources.BookLayoutEditorBookCodeText, item.Value), _bibleBook);
+                            var foundBook = new BibleNode( new VerseNumber( item.Value ), string.Format(Properties.Resources.BookLayoutEditorBookCodeText, item.Value), _bibleBook);
                             treeNodeCollection.Add( foundBook );
                         }
                         break;

@@ -28,11 +28,14 @@ namespace Component.BibleManager.Forms
         void IDropTarget.Drop(IDropInfo dropInfo)
         {
             // Both the source and target lists must be ObservableCollection<BibleInfo>. The item
-            // is inserted into the target before it is removed from the source.
+            // is inserted into the target before it is removed from the source; within one list an
+            // insert at or above the item moves the item one place down.
             var bibleItem = (BibleInfo) dropInfo.Data;
+            var source = (ObservableCollection<BibleInfo>) dropInfo.DragInfo.SourceCollection;
+            int sourceIndex = source.IndexOf(bibleItem);
 
             ((ObservableCollection<BibleInfo>) dropInfo.TargetCollection).Insert(dropInfo.InsertIndex, bibleItem);
-            ((ObservableCollection<BibleInfo>) dropInfo.DragInfo.SourceCollection).Remove(bibleItem);
+            source.RemoveAt(source == dropInfo.TargetCollection && sourceIndex >= dropInfo.InsertIndex ? sourceIndex + 1 : sourceIndex);
         }
     }
 }
