@@ -8,7 +8,7 @@ namespace Component.BibleSearch
     /// <summary>
     /// Plug-in entry point the host uses to read module details and get the search panel.
     /// </summary>
-    public class ModuleProxy : IPluginModule
+    public class ModuleProxy : IPluginModule, ISearchControl
     {
         private Controls.BibleSearchCtrl _searchControl;
 

@@ -51,10 +51,10 @@ namespace Component.BibleSearch.Controls
         private void DataBucket_SettingsBucketChanged(
                             object sender, SettingsBucketChangedEvantArgs e)
         {
-            if (e.ActionType == SettingsBucketActionType.Add ||
-                e.ActionType == SettingsBucketActionType.Remove ||
-                e.ActionType == SettingsBucketActionType.Notify ||
-                e.ActionType == SettingsBucketActionType.ValueChanged)
+            if (e.ActionType == SettingsBucketActionType.add ||
+                e.ActionType == SettingsBucketActionType.remove ||
+                e.ActionType == SettingsBucketActionType.clearAll ||
+                e.ActionType == SettingsBucketActionType.change)
             {
 
                 switch (e.Key)
@@ -162,7 +162,7 @@ namespace Component.BibleSearch.Controls
                     {
                         SourceDocument = vv.Bible,
                         Language = vv.Bible.Language,
-                        ItemType = DocumentType.BibleScriptures,
+                        ItemType = DocumentType.Bible,
                         ResultLocation = vv.Location,
                         LocationDescription = vv.Location.ToString(true),
                         ShortTextInfo = vv.Text,
