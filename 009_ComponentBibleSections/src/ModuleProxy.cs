@@ -136,7 +136,7 @@ namespace Component.BibleSections
                         {
                             Width = 50,
                             ImagePosition = ButtonImagePosition.Left,
-                            PartVisibility = ButtonPartVisibility.Both,
+                            PartVisibility = ButtonPartVisibility.ImageAndText,
                             IsToggleable = true,
                             Header = Resources.ButtonHeader,
                             UniqueName = BIBLESECTIONS_PANEL_NAME,
@@ -303,7 +303,7 @@ namespace Component.BibleSections
                 // The title joins bible title, section heading and location with ", ". It is used
                 // both in the loading message and as the document title.
                 string title = string.Format("{0}, {1}, {2}", e.CurrentBible.Title, e.VerseText.TextTitle, e.VerseText.Location.ToString(false));
-                MessengerInfoMessage.SendMessage(this, string.Format(Resources.OpenText, title), MessageType.Loading);
+                MessengerInfoMessage.SendMessage(this, string.Format(Resources.OpenText, title), MessageType.info);
 
                 // Stays null when no range is given; otherwise it holds that single range.
                 VerseRangeCollection selText = null;
@@ -314,7 +314,7 @@ namespace Component.BibleSections
                 }
                 // The document opens at the section's own location.
                 MessengerOpenDocument.Open(this,
-                                          new OpenBibleDocumentEventArgs(e.VerseText.Location, ModuleName, DocumentType.Text, title, ModuleImage, null,
+                                          new OpenBibleDocumentEventArgs(e.VerseText.Location, ModuleName, DocumentType.Bible, title, ModuleImage, null,
                                           selText, null));
             }
         }

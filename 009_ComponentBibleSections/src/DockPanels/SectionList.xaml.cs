@@ -69,7 +69,7 @@ namespace Component.BibleSections.DockPanels
 			}
 			catch (Exception)
 			{
-				MessengerInfoMessage.SendMessage(this, "Error creating Bible sections list", MessageType.Error);
+				MessengerInfoMessage.SendMessage(this, "Error creating Bible sections list", MessageType.error);
 			}
 		}
 		#endregion
@@ -121,7 +121,7 @@ namespace Component.BibleSections.DockPanels
 						resetEvent.WaitOne(10000);
 						resetEvent.Reset();
 						CurrentBible = SelectedBibles.SelectedItem as BibleInfo;
-						Collection<VerseText> sections = CurrentBible.GetTextPartsByType(TextPartType.Section);
+						Collection<VerseText> sections = CurrentBible.GetTextPartsByType(TextPartType.MidTextTitle);
 						CollectionView cv = CollectionViewSource.GetDefaultView(sections) as CollectionView;
 						_resultPanel.ItemsSource = cv;
 						if (cv != null)
