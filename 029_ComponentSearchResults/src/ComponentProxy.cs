@@ -111,7 +111,7 @@ namespace Component.SearchResults
                     commandItem.DynamicButtonDescription = new ToolButtonDefinition();
                     commandItem.DynamicButtonDescription.Width = 60;
                     commandItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
-                    commandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Full;
+                    commandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     // Toggleable, so the checked state can follow the panel's visibility and
                     // decide whether a click shows or hides the panel.
                     commandItem.DynamicButtonDescription.IsToggleable = true;
@@ -155,7 +155,7 @@ namespace Component.SearchResults
                     DesiredHeight = 200,
                     DesiredWidth = 285,
 					HelpImage = null,
-					ConfigurationFor = ConfigurationForType.User,
+					ConfigurationFor = ConfigurationForType.SearchGroup,
 					ConfigurationPages = pages,
 				};
 				return definition;
@@ -265,7 +265,7 @@ namespace Component.SearchResults
                 searchIcon.Source = CommonFunctions.GetImage(Resources.Search_Folder16);
                 searchIcon.Stretch = Stretch.None;
                 searchIcon.EndInit();
-                this.DockPanelShowHide(this, new PanelCreationEventArgs(_searchResultPanel, makeVisible, Resources.TabName, searchIcon, AllowDockType.None, DOCK_PANEL_NAME));
+                this.DockPanelShowHide(this, new PanelCreationEventArgs(_searchResultPanel, makeVisible, Resources.TabName, searchIcon, AllowDockType.Bottom, DOCK_PANEL_NAME));
             }
 		}
 

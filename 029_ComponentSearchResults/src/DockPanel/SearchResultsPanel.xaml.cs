@@ -77,8 +77,9 @@ namespace Component.SearchResults.DockPanel
 			{
 				try
 				{
-					(_tabResults.Items[e.PageToDisplayOn] as TabItem).Header = e.Phrase;
-					ListView searchResults = (_tabResults.Items[e.PageToDisplayOn] as TabItem).Content as ListView;
+					// Panel numbers count from 1 (the host and BaseSearchControl), tabs from 0.
+					(_tabResults.Items[e.PageToDisplayOn - 1] as TabItem).Header = e.Phrase;
+					ListView searchResults = (_tabResults.Items[e.PageToDisplayOn - 1] as TabItem).Content as ListView;
 					// Recycling virtualization keeps long result lists responsive.
 					searchResults.SetValue(VirtualizingStackPanel.IsVirtualizingProperty, true);
 					searchResults.SetValue(VirtualizingStackPanel.VirtualizationModeProperty, VirtualizationMode.Recycling);
@@ -101,16 +102,16 @@ namespace Component.SearchResults.DockPanel
 						// "ListGridStyle" group style.
 						view.SortDescriptions.Add(new SortDescription("ResultLocation", ListSortDirection.Ascending));
 						view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
-						MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageSearchResults, e.Phrase, searchResult.SearchResults.Count), MessageType.Debug);
+						MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageSearchResults, e.Phrase, searchResult.SearchResults.Count), MessageType.info);
 					}
 					else
 					{
-						MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageNotAbleToHandleSearchResults, e.Phrase), MessageType.Error);
+						MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageNotAbleToHandleSearchResults, Properties.Resources.ComponentName, e.Phrase, e.PageToDisplayOn), MessageType.error);
 					}
 				}
 				catch (Exception ex)
 				{
-					MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageErrorDisplayingSearchResults, e.Phrase, ex.Message), MessageType.Error);
+					MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.DebugMessageErrorDisplayingSearchResults, e.Phrase, ex.Message), MessageType.error);
 				}
 			}
 			));
@@ -202,18 +203,18 @@ namespace Component.SearchResults.DockPanel
 						regEx = searchResult.RegExSelectFoundWords;
 					}
 
-					MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.OpenFormattedText, selectedItem.LocationDescription), MessageType.Debug);
+					MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.OpenFormattedText, selectedItem.LocationDescription), MessageType.info);
 					switch (selectedItem.ItemType)
 					{
-						case DocumentType.BibleVerse:
+						case DocumentType.Bible:
 						// Open document and highligt found text
 						VerseRangeCollection ranges = new VerseRangeCollection();
 						// The hit opens as a single-verse range, with ResultLocation cast to
 						// VerseNumber.
 						ranges.Add(new VerseRange((VerseNumber)selectedItem.ResultLocation));
-						MessengerOpenDocument.Open(this, new OpenBibleDocumentEventArgs(selectedItem.ResultLocation, Properties.Resources.ComponentName, DocumentType.BibleVerse, selectedItem.LocationDescription, CommonFunctions.GetImage(Properties.Resources.Search_Folder16), null, ranges, regEx));
+						MessengerOpenDocument.Open(this, new OpenBibleDocumentEventArgs(selectedItem.ResultLocation, Properties.Resources.ComponentName, DocumentType.Bible, selectedItem.LocationDescription, CommonFunctions.GetImage(Properties.Resources.Search_Folder16), null, ranges, regEx));
 							break;
-						case DocumentType.Commentary:
+						case DocumentType.Comment:
 						case DocumentType.Other:
 						// Commentary, Other and any unlisted type all use the generic open
 						// arguments.
@@ -228,7 +229,8 @@ namespace Component.SearchResults.DockPanel
 
 		void openMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			OpenSelectedItem(sender);
+			// The sender is the menu item; the list is the menu's placement target.
+			OpenSelectedItem(((sender as MenuItem).Parent as ContextMenu).PlacementTarget);
 		}
 
 		/// <summary>
@@ -258,7 +260,7 @@ namespace Component.SearchResults.DockPanel
 				if ( view.SelectedItems.Count == 1 )
 				{
 					SearchResultItem selectedRow = view.SelectedItem as SearchResultItem;
-					extendAaEvent = new ExtendCommandEventArgs(selectedRow.ResultLocation, selectedRow.LocationDescription, selectedRow.ShortTextInfo, selectedRow.ItemType, selectedRow.Language, selectedRow.SourceDocument, CommandToExtendType.ToolTip);
+					extendAaEvent = new ExtendCommandEventArgs(selectedRow.ResultLocation, selectedRow.LocationDescription, selectedRow.ShortTextInfo, selectedRow.ItemType, selectedRow.Language, selectedRow.SourceDocument, CommandToExtendType.Menu);
 					// ExtensionCommands is read right after sending, so receivers must fill it
 					// before SendExtendCommand returns.
 					MessengerExtendCommand.SendExtendCommand("SearchResults", extendAaEvent);

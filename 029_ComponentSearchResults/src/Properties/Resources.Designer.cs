@@ -282,7 +282,7 @@ namespace Component.SearchResults.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Search Results Panel Header Text.
+        ///   Looks up a localized string similar to Search Results Panel {0}.
         /// </summary>
         public static string SearchResultsPanelHeader {
             get {
