@@ -114,8 +114,7 @@ namespace Component.TextEditor
         {
             get
             {
-                // Created on first read; CreateToolStrips leaves it empty, so no tool strips are
-                // added.
+                // Created on first read.
                 if (_toolStrips == null)
                 {
                     CreateToolStrips();
@@ -174,6 +173,11 @@ namespace Component.TextEditor
         public override void WindowClosing(Control window)
         {
             SaveDocumentChanges();
+            // A closed editor is gone: the next text opens a new one.
+            if (window == _currentEditor)
+            {
+                _currentEditor = null;
+            }
         }
 
         /// <summary>
@@ -209,7 +213,7 @@ namespace Component.TextEditor
                 // between only creating it and creating and showing it.
                 DockPanelShowHide(this, new PanelCreationEventArgs(_currentEditor,
                                                                     makeVisible, Resources.TabName, uiImage,
-                                                                    AllowDockType.Middle, EDITOR_PANEL_NAME, true));
+                                                                    AllowDockType.Center, EDITOR_PANEL_NAME, true));
 
             }
         }
@@ -233,6 +237,23 @@ namespace Component.TextEditor
         private void CreateToolStrips()
         {
             _toolStrips = new Collection<CommandStrip>();
+            // One button that opens a new editor; New on the common commands needs an editor first.
+            CommandToolItem newViewItem = new CommandToolItem
+            {
+                DynamicButtonDescription = new ToolButtonDefinition
+                {
+                    Width = 50.0,
+                    ImagePosition = ButtonImagePosition.Top,
+                    PartVisibility = ButtonPartVisibility.ImageAndText,
+                    Header = Resources.TabName,
+                    UniqueName = EDITOR_BUTTON_NEW_VIEW,
+                    LargeImage = new Image { Source = CommonFunctions.GetImage(Resources.Edit32) },
+                    Click = DocumentNewView_Click
+                },
+                ToolTip = Resources.ModuleDescription
+            };
+            ToolGroup toolGroup = new ToolGroup { Name = Resources.ModuleName, ToolItems = new Collection<CommandToolItem> { newViewItem } };
+            _toolStrips.Add(new CommandStrip { Name = Resources.ModuleName, ToolGroupType = ToolGroupType.Home, ToolGroups = new Collection<ToolGroup> { toolGroup } });
         }
 
         #region Handle the action document
@@ -254,16 +275,16 @@ namespace Component.TextEditor
         /// </summary>
         private void MessengerExtendCommand_Results(string senderName, ExtendCommandEventArgs e)
         {
-            if ((e.CommandTypeToExtend == CommandToExtendType.Document) && (e.Document != null))
+            if ((e.CommandTypeToExtend == CommandToExtendType.Menu) && (e.Document != null))
             {
                 switch (e.DocumentType)
                 {
                     case DocumentType.Bible:
-                    case DocumentType.BibleRange:
+                    case DocumentType.BibleTextRange:
                     case DocumentType.Book:
-                    case DocumentType.Dictionary:
-                    case DocumentType.JournalResPlan:
-                    case DocumentType.Misc:
+                    case DocumentType.DictionaryEntry:
+                    case DocumentType.Other:
+                    case DocumentType.Text:
                         {
                             // Stored so menuItem_Click can read it later; each new request
                             // overwrites it.
@@ -381,7 +402,7 @@ namespace Component.TextEditor
 
                         break;
                     }
-               // DocumentType.BibleRange and DocumentType.JournalResPlan get a menu item but fall
+               // DocumentType.BibleTextRange and DocumentType.Other get a menu item but fall
                // to the default branch here, so only their Text is used.
                case DocumentType.Book:
                     // documentToBeEdited.Document - BookInfo or BookLocation;
@@ -434,7 +455,7 @@ namespace Component.TextEditor
 
                         break;
                     }
-                case DocumentType.Misc:
+                case DocumentType.Text:
                     // documentToBeEdited.Document - string
                     {
                         // Only a string Document is written; anything else leaves the text empty.
@@ -513,7 +534,7 @@ namespace Component.TextEditor
                     _commonCommands.Add(printDocumentCommand);
 
                     SupportedCommand newDocumentCommand = new SupportedCommand();
-                    newDocumentCommand.SupportedCommandType = CommandType.New;
+                    newDocumentCommand.SupportedCommandType = CommandType.NewDocument;
                     newDocumentCommand.QueryEnableCommmand = QueryEnableCommmand;
                     newDocumentCommand.ExecuteCommand = CreateDocumentCallbackFunction;
                     _commonCommands.Add(newDocumentCommand);
@@ -525,7 +546,7 @@ namespace Component.TextEditor
         private ExecuteCommandResponse SaveCallbackFunction()
         {
             // _currentEditor may still be null here when no editor has been created.
-            return new ExecuteCommandResponse(true, _currentEditor, ContentType.DirectControl, Resources.DefaultFileName + ".rtf");
+            return new ExecuteCommandResponse(true, _currentEditor, ContentType.RtfControl, Resources.DefaultFileName + ".rtf");
         }
 
 
@@ -533,7 +554,7 @@ namespace Component.TextEditor
         {
             // Reads FileName straight from _currentEditor, so this throws when no editor exists;
             // QueryEnableCommmand disables Print in that case.
-            return new ExecuteCommandResponse(true, _currentEditor, ContentType.DirectControl, _currentEditor.FileName);
+            return new ExecuteCommandResponse(true, _currentEditor, ContentType.RtfControl, _currentEditor.FileName);
         }
 
 
@@ -562,11 +583,10 @@ namespace Component.TextEditor
                     case CommandType.Save:
                     case CommandType.SaveAs:
                     case CommandType.Print:
-                    case CommandType.Undo:
-                        // Save, Save As, Print and Undo follow the editor's IsEnabled state.
+                        // Save, Save As and Print follow the editor's IsEnabled state.
                         return ((_currentEditor != null) && _currentEditor.IsEnabled);
 
-                    case CommandType.New:
+                    case CommandType.NewDocument:
                         return true;
 
                     default:
