@@ -225,6 +225,16 @@ namespace Component.TextReader
             // read replaces the current speech instead of waiting for it to finish.
             _synthesizer.SpeakAsyncCancelAll();
 
+            // The voice is the first enabled one of the text's language, as offered in the menu.
+            foreach (Speech.Synthesis.InstalledVoice installedVoice in _systemSpeachVoices)
+            {
+                if (installedVoice.Enabled && installedVoice.VoiceInfo.Culture.Name.StartsWith(language, StringComparison.OrdinalIgnoreCase))
+                {
+                    _synthesizer.SelectVoice(installedVoice.VoiceInfo.Name);
+                    break;
+                }
+            }
+
             _synthesizer.SpeakAsync(textToAdd);
         }
 
@@ -291,9 +301,9 @@ namespace Component.TextReader
 
                 System.Collections.ObjectModel.Collection<object> menuItemCollection = new System.Collections.ObjectModel.Collection<object>();
 
-                // Only the Unknown command type is extended. Verse-based documents also need a
+                // Only the Menu command type is extended. Verse-based documents also need a
                 // BibleInfo source to read from, while a string document is read as it is.
-                if (voiceEnabled && e.CommandTypeToExtend == CommandToExtendType.Unknown && e.Document != null)
+                if (voiceEnabled && e.CommandTypeToExtend == CommandToExtendType.Menu && e.Document != null)
                 {
                     if (((e.Document is VerseNumber || e.Document is VerseRange || e.Document is VerseRangeCollection) && e.DocumentSource is BibleInfo) || e.Document is string)
                     {
