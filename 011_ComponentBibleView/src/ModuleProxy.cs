@@ -393,12 +393,12 @@ namespace Component.BibleView
           }
         }
 
-        // Passing true as the last argument, together with AllowDockType.All, hands the panel to
+        // Passing true as the last argument, together with every AllowDockType flag, hands the panel to
         // the host under the name VIEW_MANAGER_PANEL_NAME.
         DockPanelShowHide(this, new PanelCreationEventArgs(currentView,
           makeVisible,
           Component.BibleView.Properties.Resources.TabName, tabIcon,
-            AllowDockType.All,
+            AllowDockType.Left | AllowDockType.Right | AllowDockType.Top | AllowDockType.Bottom | AllowDockType.Center,
             VIEW_MANAGER_PANEL_NAME,
             true));
       }
@@ -417,7 +417,7 @@ namespace Component.BibleView
       toolStrip.LocationDesiredSequence = 1;
       toolStrip.LocationDesiredRow = 0;
       _toolStrips.Add(toolStrip);
-      toolStrip.ToolGroupType = ToolGroupType.Default;
+      toolStrip.ToolGroupType = ToolGroupType.Bible;
       toolStrip.ToolGroups = new Collection<ToolGroup>();
 
       ToolGroup newViewButtonGroup = new ToolGroup();
@@ -428,7 +428,7 @@ namespace Component.BibleView
         CommandToolItem cmdToolItem = new CommandToolItem();
         cmdToolItem.DynamicButtonDescription = new ToolButtonDefinition();
         cmdToolItem.DynamicButtonDescription.Width = 50;
-        cmdToolItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Image32px;
+        cmdToolItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
         cmdToolItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
         cmdToolItem.DynamicButtonDescription.IsToggleable = false;
         cmdToolItem.DynamicButtonDescription.Header = Component.BibleView.Properties.Resources.ButtonHeaderNewBibleView;
@@ -449,7 +449,7 @@ namespace Component.BibleView
       _bibleViewCloneCommandDef = new CommandToolItem();
       _bibleViewCloneCommandDef.DynamicButtonDescription = new ToolButtonDefinition();
       _bibleViewCloneCommandDef.DynamicButtonDescription.Width = 50;
-      _bibleViewCloneCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Image32px;
+      _bibleViewCloneCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
       _bibleViewCloneCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
       _bibleViewCloneCommandDef.DynamicButtonDescription.IsToggleable = false;
       _bibleViewCloneCommandDef.DynamicButtonDescription.Header = Component.BibleView.Properties.Resources.ButtonHeaderCloneBibleView;
@@ -485,7 +485,7 @@ namespace Component.BibleView
       toolStrip.LocalConfiguration.DesiredHeight = 620;
       toolStrip.LocalConfiguration.DesiredWidth = 620;
       toolStrip.LocalConfiguration.HelpImage = null;
-      toolStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Module;
+      toolStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.CurrentCommandGroup;
       // This property getter builds a new configuration control and subscribes to it.
       toolStrip.LocalConfiguration.ConfigurationPages = this.ConfigurationPages;
 
@@ -501,14 +501,14 @@ namespace Component.BibleView
         ToolGroup viewToolsGroup = new ToolGroup();
         viewToolsGroup.Name = Component.BibleView.Properties.Resources.ViewToolsGroupName;
         viewToolStrip.ToolGroups.Add(viewToolsGroup);
-        viewToolStrip.ToolGroupType = ToolGroupType.Default;
+        viewToolStrip.ToolGroupType = ToolGroupType.Bible;
 
         viewToolsGroup.ToolItems = new Collection<CommandToolItem>();
         {
           _lineWrapCommandDef = new CommandToolItem();
           _lineWrapCommandDef.DynamicButtonDescription = new ToolButtonDefinition();
           _lineWrapCommandDef.DynamicButtonDescription.Width = 50;
-          _lineWrapCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Image32px;
+          _lineWrapCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
           _lineWrapCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
           _lineWrapCommandDef.DynamicButtonDescription.IsToggleable = true;
           _lineWrapCommandDef.DynamicButtonDescription.Header = Component.BibleView.Properties.Resources.ButtonHeaderViewLineWrap;
@@ -529,7 +529,7 @@ namespace Component.BibleView
           _prevChapterCommandDef = new CommandToolItem();
           _prevChapterCommandDef.DynamicButtonDescription = new ToolButtonDefinition();
           _prevChapterCommandDef.DynamicButtonDescription.Width = 50;
-          _prevChapterCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Image32px;
+          _prevChapterCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
           _prevChapterCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
           _prevChapterCommandDef.DynamicButtonDescription.IsToggleable = false;
           _prevChapterCommandDef.DynamicButtonDescription.Header = Component.BibleView.Properties.Resources.ButtonHeaderViewPreviousChapter;
@@ -550,7 +550,7 @@ namespace Component.BibleView
           _nextChapterCommandDef = new CommandToolItem();
           _nextChapterCommandDef.DynamicButtonDescription = new ToolButtonDefinition();
           _nextChapterCommandDef.DynamicButtonDescription.Width = 50;
-          _nextChapterCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Image32px;
+          _nextChapterCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
           _nextChapterCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
           _nextChapterCommandDef.DynamicButtonDescription.IsToggleable = false;
           _nextChapterCommandDef.DynamicButtonDescription.Header = Component.BibleView.Properties.Resources.ButtonHeaderViewNextChapter;
@@ -700,9 +700,9 @@ namespace Component.BibleView
     /// </summary>
     public void MessengerOpenDocument_OpenDocument(object sender, OpenDocumentEventArgs oa)
     {
-      // Only DocumentType.BibleText requests are handled. For this type, oa.Document is expected
+      // Only DocumentType.Bible requests are handled. For this type, oa.Document is expected
       // to be a VerseNumber.
-      if (oa.Type == DocumentType.BibleText)
+      if (oa.Type == DocumentType.Bible)
       {
         try
         {
@@ -717,7 +717,7 @@ namespace Component.BibleView
             {
               string locationToOpen = ((VerseNumber)oa.Document).ToString(false);
               MessengerInfoMessage.SendMessage(this,
-                string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, locationToOpen), MessageType.Information);
+                string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, locationToOpen), MessageType.info);
               // The view is created or shown before the text is loaded, so a container exists for
               // ShowBibleText.
               this.CreateOrShowHideView(true);
@@ -734,13 +734,13 @@ namespace Component.BibleView
             else
             {
               MessengerInfoMessage.SendMessage(this,
-                Component.BibleView.Properties.Resources.NoBiblesSelectedMessageText, MessageType.Warning);
+                Component.BibleView.Properties.Resources.NoBiblesSelectedMessageText, MessageType.warning);
             }
           }
           else
           {
             MessengerInfoMessage.SendMessage(this,
-                Component.BibleView.Properties.Resources.BucketHAsNoSelectedBiblesMessageText, MessageType.Warning);
+                Component.BibleView.Properties.Resources.BucketHAsNoSelectedBiblesMessageText, MessageType.warning);
           }
         }
         catch (Exception exc)
@@ -785,13 +785,13 @@ namespace Component.BibleView
       {
         string title = leadingTranslation.Title + ", " + _calculatedNextChapterToNavigate.ToString(false);
         MessengerInfoMessage.SendMessage(this,
-          string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, title), MessageType.Information);
+          string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, title), MessageType.info);
 
         // Navigation is sent through the open-document messenger, not applied directly. The
         // current verse selection and regex text selection go with it.
         MessengerOpenDocument.Open(this,
           new OpenBibleDocumentEventArgs(_calculatedNextChapterToNavigate, this.ModuleName,
-            DocumentType.BibleText,
+            DocumentType.Bible,
             title,
             this.ModuleImage, null,
             _viewDocument.LocationDisplayArguments.VersesToSelect,
@@ -807,11 +807,11 @@ namespace Component.BibleView
       {
         string title = leadingTranslation.Title + ", " + _calculatedPreviousChapterToNavigate.ToString(false);
         MessengerInfoMessage.SendMessage(this,
-          string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, title), MessageType.Information);
+          string.Format(Component.BibleView.Properties.Resources.OpenBibleLocationText, title), MessageType.info);
 
         MessengerOpenDocument.Open(this,
           new OpenBibleDocumentEventArgs(_calculatedPreviousChapterToNavigate, this.ModuleName,
-            DocumentType.BibleText,
+            DocumentType.Bible,
             title,
             this.ModuleImage, null,
             _viewDocument.LocationDisplayArguments.VersesToSelect,
@@ -844,8 +844,13 @@ namespace Component.BibleView
     private bool WriteConfiguration(string filename)
     {
       // The live view type and toggle state are copied into the configuration just before
-      // serializing, so the file reflects the state at close.
-      this.BibleViewConfiguration.DefaultViewType = _currentViewType.ToString();
+      // serializing, so the file reflects the state at close. Without any view plug-in the saved
+      // view type is kept.
+      if (_currentViewType != null)
+      {
+        this.BibleViewConfiguration.DefaultViewType = _currentViewType.ToString();
+      }
+
       this.BibleViewConfiguration.LineWrap = _lineWrapCommandDef.IsChecked;
       try
       {

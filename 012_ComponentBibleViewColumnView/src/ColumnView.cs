@@ -99,8 +99,8 @@ namespace Component.BibleView.ColumnView
 
 					_viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition();
 					_viewPanelShowHide.DynamicButtonDescription.Width = 50;
-					_viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Below;
-					_viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndHeader;
+					_viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
+					_viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
 					_viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
 					_viewPanelShowHide.DynamicButtonDescription.Header = Component.BibleView.ColumnView.Properties.Resources.ButtonViewName;
 					_viewPanelShowHide.ToolTip = Component.BibleView.ColumnView.Properties.Resources.ButtonViewToolTip;
@@ -154,14 +154,14 @@ namespace Component.BibleView.ColumnView
 						return; // early exit
 					}
 
-					TextPartType[] specialTextTypes = new TextPartType[] { TextPartType.MidVersePassageTitle, TextPartType.ExtraInformation };
+					TextPartType[] specialTextTypes = new TextPartType[] { TextPartType.MidTextTitle, TextPartType.ExtraInfoText };
 
 					_chaptersInTranslations = viewDisplayArgs;
 
 					Collection<Source.BibleData.Chapter> chapters = viewDisplayArgs.ChaptersInTranslations;
 					// Needs at least one chapter, because First() throws InvalidOperationException
 					// on an empty collection.
-					string languageCode = chapters.First().Code;
+					string languageCode = chapters.First().TranslationCode;
 
 					int numberOfColumns = chapters.Count();
 
@@ -362,15 +362,15 @@ namespace Component.BibleView.ColumnView
 								{
 									// Check to see if this is a paragraph
 									IsInSameParagraph = IsInSameParagraph ||
-										(versePart.TextType == TextPartType.Normal) ||
-										(versePart.TextType == TextPartType.QuoteFromAnotherPlace) ||
-										(versePart.TextType == TextPartType.JesusWordsText);
+										(versePart.TextType == TextPartType.Text) ||
+										(versePart.TextType == TextPartType.Quote) ||
+										(versePart.TextType == TextPartType.JesusWords);
 
 									currentRun = null;
 
 									switch (versePart.TextType)
 									{
-										case TextPartType.MidVersePassageTitle:
+										case TextPartType.MidTextTitle:
 											if (IsInSameParagraph)
 											{
 												currentRichTextBox.Document.Blocks.Add(currentParagraph);
@@ -387,7 +387,7 @@ namespace Component.BibleView.ColumnView
 											}
 											break;
 
-										case TextPartType.ExtraInformation:
+										case TextPartType.ExtraInfoText:
 											if (string.IsNullOrEmpty(thisVerse.Text))
 											{
 												// If the verse is just extra information, then show
@@ -423,11 +423,11 @@ namespace Component.BibleView.ColumnView
 											}
 											break;
 
-										case TextPartType.JesusWordsText:
+										case TextPartType.JesusWords:
 											currentRun = PrepareRun(versePart.Text, DisplayConfiguration.JesusWordFont, bibleInfo.AlternativeFontName);
 											break;
 
-										case TextPartType.QuoteFromAnotherPlace:
+										case TextPartType.Quote:
 											// Only quote and normal text switch to the
 											// selected-verse font. Jesus words keep their own font
 											// in a selected verse.
@@ -441,7 +441,7 @@ namespace Component.BibleView.ColumnView
 											}
 											break;
 
-										case TextPartType.Normal:
+										case TextPartType.Text:
 										default:
 											if (isSelected)
 											{
@@ -548,14 +548,14 @@ namespace Component.BibleView.ColumnView
 			{
 				if (specialTextTypes.Contains(verse.TextParts[i].TextType))
 				{
-					if (verse.TextParts[i].TextType == TextPartType.ExtraInformation &&
+					if (verse.TextParts[i].TextType == TextPartType.ExtraInfoText &&
 						!String.IsNullOrEmpty(verse.Text))
 					{
 						Paragraph extraRichTextBox = CreateExtraInfoParagraph(verse.TextParts[i], currentBibleInfo.AlternativeFontName);
 						richTextBox.Document.Blocks.Add(extraRichTextBox);
 					}
 
-					if (verse.TextParts[i].TextType == TextPartType.MidVersePassageTitle)
+					if (verse.TextParts[i].TextType == TextPartType.MidTextTitle)
 					{
 						Paragraph middle = CreateMidTileParagraph(verse.TextParts[i], currentBibleInfo.AlternativeFontName);
 						richTextBox.Document.Blocks.Add(middle);
@@ -778,7 +778,7 @@ namespace Component.BibleView.ColumnView
 				MessengerOpenDocument.Open(this,
 						new OpenDocumentEventArgs(richTextBox.Selection.Text,
 																			this.ModuleName,
-																			DocumentType.SelectedText,
+																			DocumentType.Phrase,
 																			richTextBox.Selection.Text,
 																			ModuleImage, null, false, null));
 			}
@@ -810,7 +810,7 @@ namespace Component.BibleView.ColumnView
 
 			string selectionText = "";
 			VerseRange docRange = null;
-			DocumentType docType = DocumentType.None;
+			DocumentType docType = DocumentType.Bible;
 
 			// SEARCH FOR THE CURRENT TEXT
 			TextSelection selection = richTextBox.Selection;
@@ -833,7 +833,7 @@ namespace Component.BibleView.ColumnView
 					if (tag != null && tag.Location != null)
 					{
 						docRange = new VerseRange(tag.Location);
-						docType = DocumentType.None;
+						docType = DocumentType.Bible;
 						selectionText = selection.Text;
 					}
 				}
@@ -853,7 +853,7 @@ namespace Component.BibleView.ColumnView
 			{
 				if (string.IsNullOrEmpty(selection.Text) == false)
 				{
-					docType = DocumentType.ArbitraryText;
+					docType = DocumentType.Text;
 					selectionText = selection.Text;
 				}
 			}
@@ -870,7 +870,7 @@ namespace Component.BibleView.ColumnView
 				// chapter from the stored arguments.
 				if (string.IsNullOrEmpty(locationString)) locationString = _chaptersInTranslations.ChaptersInTranslations[0].BibleBook.FullName + " " + _chaptersInTranslations.VerseNumber.Chapter;
 
-				var extendCommandEventArgs = new ExtendCommandEventArgs(docRange, locationString, selectionText, docType, languageCode, bibleInfo);
+				var extendCommandEventArgs = new ExtendCommandEventArgs(docRange, locationString, selectionText, docType, languageCode, bibleInfo, CommandToExtendType.Menu);
 
 				// The Interlinear module...
 				MessengerExtendCommand.SendExtendCommand("InterlinearView", extendCommandEventArgs);

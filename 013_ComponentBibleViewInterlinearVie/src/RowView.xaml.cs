@@ -9,12 +9,11 @@ using System.Windows.Resources;
 
 using Bible.Common;
 using Bible.Common.Data;
-using Bible.Common.FormatText;
+using Bible.Controls;
 using Bible.Module.Common;
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 using Bible.Module.Common.Plugin.CommonCommands;
-using Bible.Module.Common.Service;
 using Component.BibleView.InterlinearView.Properties;
 using Component.BibleView.ViewPlugin;
 using Bible.Common.Actions;
@@ -88,8 +87,8 @@ namespace Component.BibleView.InterlinearView
 					this._viewPanelShowHide = new CommandToolItem();
 					this._viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition();
 					this._viewPanelShowHide.DynamicButtonDescription.Width = 50;
-					this._viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Above;
-					this._viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.TextAndIcon;
+					this._viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+					this._viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
 					this._viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
 					this._viewPanelShowHide.DynamicButtonDescription.Header = Properties.Resources.ButtonViewName;
 					this._viewPanelShowHide.ToolTip = Properties.Resources.ButtonViewToolTip;
@@ -383,7 +382,7 @@ namespace Component.BibleView.InterlinearView
 								bool isThereNormalText = false;
 								foreach (var versePart in currentChapter.Verses[iVerse].TextParts)
 								{
-									isThereNormalText = isThereNormalText || (versePart.TextType == TextPartType.Normal || versePart.TextType == TextPartType.Quote || versePart.TextType == TextPartType.JesusWord);
+									isThereNormalText = isThereNormalText || (versePart.TextType == TextPartType.Text || versePart.TextType == TextPartType.Quote || versePart.TextType == TextPartType.JesusWords);
 									Run singleRun = null;
 									Paragraph newParagraphTextContent;
 
@@ -395,7 +394,7 @@ namespace Component.BibleView.InterlinearView
 										// paragraph is closed, the title paragraph is added, and a
 										// fresh paragraph takes the rest. Before any text, the
 										// title goes into the spacer row above.
-										case TextPartType.MidParagraphTitle:
+										case TextPartType.MidTextTitle:
 										{
 											if (lineNr == 1)
 											{
@@ -427,7 +426,7 @@ namespace Component.BibleView.InterlinearView
 										// When the verse has no text of its own, the header is
 										// shown inline in the verse paragraph instead of as a
 										// separate block.
-										case TextPartType.TilEndParagraphHeader:
+										case TextPartType.ExtraInfoText:
 										{
 											if (lineNr == 1)
 											{
@@ -470,7 +469,7 @@ namespace Component.BibleView.InterlinearView
 											break;
 										}
 
-										case TextPartType.JesusWord:
+										case TextPartType.JesusWords:
 										{
 											if (isCurrentSelectedVerse )
 											{
@@ -483,7 +482,7 @@ namespace Component.BibleView.InterlinearView
 											break;
 										}
 
-										case TextPartType.Normal:
+										case TextPartType.Text:
 										default:
 										{
 											if (isCurrentSelectedVerse )
@@ -581,13 +580,13 @@ namespace Component.BibleView.InterlinearView
 				{
 					if (specialTextTypes.Contains(verse.TextParts[i].TextType))
 					{
-						if (verse.TextParts[i].TextType == TextPartType.TilEndParagraphHeader && !String.IsNullOrEmpty(verse.Text))
+						if (verse.TextParts[i].TextType == TextPartType.ExtraInfoText && !String.IsNullOrEmpty(verse.Text))
 						{
 							Paragraph p = CreateExtraInfoParagraph(verse.TextParts[i],
 																   currentBibleInfo.AlternativeFontName);
 							tableCell.Blocks.Add(p);
 						}
-						if (verse.TextParts[i].TextType == TextPartType.MidParagraphTitle)
+						if (verse.TextParts[i].TextType == TextPartType.MidTextTitle)
 						{
 							Paragraph p = CreateMidTileParagraph(verse.TextParts[i], currentBibleInfo.AlternativeFontName);
 							tableCell.Blocks.Add(p);
@@ -719,7 +718,7 @@ namespace Component.BibleView.InterlinearView
 					new OpenDocumentEventArgs(
 						this._rtfRowView.Selection.Text,
 						this.ModuleName,
-						DocumentType.LexiconSearch,
+						DocumentType.Phrase,
 						this._rtfRowView.Selection.Text,
 						this.ModuleImage));
 			}
@@ -740,7 +739,7 @@ namespace Component.BibleView.InterlinearView
 			string language = string.Empty;
 			BibleInfo bible = null;
 			VerseRange verses = null;
-			DocumentType doctype = DocumentType.OpenBibleBook;
+			DocumentType doctype = DocumentType.Bible;
 
 			TextSelection sel = this._rtfRowView.Selection;
 
@@ -764,7 +763,7 @@ namespace Component.BibleView.InterlinearView
 					if (startVerse != null)
 					{
 						verses = new VerseRange(startVerse.Location);
-						doctype = DocumentType.OpenBibleBook;
+						doctype = DocumentType.Bible;
 
 						if (startVerse.Bible != null)
 						{
@@ -791,7 +790,7 @@ namespace Component.BibleView.InterlinearView
 			{
 				if (!string.IsNullOrEmpty(sel.Text))
 				{
-					doctype = DocumentType.Lexicon;
+					doctype = DocumentType.Phrase;
 					text = sel.Text;
 				}
 			}
@@ -811,7 +810,7 @@ namespace Component.BibleView.InterlinearView
 				}
 
 				ExtendCommandEventArgs cmdArgs = new ExtendCommandEventArgs(verses, reference, text, doctype, language,
-																			bible, CommandToExtendType.ContextMenu);
+																			bible, CommandToExtendType.Menu);
 				MessengerExtendCommand.SendExtendCommand("InterlinearView", cmdArgs);
 				if (cmdArgs.ExtensionCommands != null)
 				{
@@ -867,13 +866,13 @@ namespace Component.BibleView.InterlinearView
         private ExecuteCommandResponse SaveCallbackFunction()
         {
             // The file name is the verse reference plus ".rtf".
-            return new ExecuteCommandResponse(true, this._rtfRowView, ContentType.FlowDocument, this._chaptersInTranslations.VerseNumber.ToString(true) + ".rtf");
+            return new ExecuteCommandResponse(true, this._rtfRowView, ContentType.RtfControl, this._chaptersInTranslations.VerseNumber.ToString(true) + ".rtf");
         }
 
         private ExecuteCommandResponse PrintCallbackFunction()
         {
             // The control's own file name is used when it has one, otherwise the verse reference.
-            return new ExecuteCommandResponse(true, this._rtfRowView, ContentType.FlowDocument, string.IsNullOrEmpty(this._rtfRowView.FileName) ? this._chaptersInTranslations.VerseNumber.ToString(true) : this._rtfRowView.FileName);
+            return new ExecuteCommandResponse(true, this._rtfRowView, ContentType.RtfControl, string.IsNullOrEmpty(this._rtfRowView.FileName) ? this._chaptersInTranslations.VerseNumber.ToString(true) : this._rtfRowView.FileName);
 
         }
 

@@ -1,4 +1,3 @@
-using Bible.Module.Common.Configuration;
 using Component.BibleView.Properties;
 
 namespace Component.BibleView.Configuration

@@ -8,11 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Bible.Module.Common;
-using Bible.Common.Configuration;
 using Bible.Common;
 using Bible.Module.Common.Plugin.Configuration;
 using Component.BibleView.Configuration;
-using Bible.Common.Exceptions;
 using Bible.Controls;
 using Bible.Controls.FontDialog;
 using Component.BibleView.Properties;
@@ -177,7 +175,7 @@ namespace Component.BibleView.Controls
 
                     // Mid-text titles and extra information become their own paragraphs and do not
                     // open the verse paragraph.
-                    if (type != TextPartType.MidTitle && type != TextPartType.ExtraInfo)
+                    if (type != TextPartType.MidTextTitle && type != TextPartType.ExtraInfoText)
                     {
                         // Number and translation are written once per verse, before its first text
                         // part.
@@ -202,11 +200,11 @@ namespace Component.BibleView.Controls
                     // throw.
                     switch (type)
                     {
-                        case TextPartType.MidTitle:
+                        case TextPartType.MidTextTitle:
                             Paragraph heading = CreateMidTileParagraph(t.Value);
                             _rtfRowView.Document.Blocks.Add(heading);
                             break;
-                        case TextPartType.ExtraInfo:
+                        case TextPartType.ExtraInfoText:
                             Paragraph paraInfo = CreateExtraInfoParagraph(t.Value);
                             _rtfRowView.Document.Blocks.Add(paraInfo);
                             break;

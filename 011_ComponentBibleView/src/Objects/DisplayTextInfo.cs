@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Bible.Common.Contracts;
 using Source.BibleData;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using Source.BibleData;
-using Bible.Common.Contracts;
 
 namespace Component.BibleView.Objects
 {

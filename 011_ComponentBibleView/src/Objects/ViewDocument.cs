@@ -9,8 +9,6 @@ using Component.BibleView.Controls;
 using Component.BibleView.Properties;
 using Component.BibleView.ViewPlugin;
 using Source.BibleData;
-using Bible.Common.Contracts;
-using Bible.Common.Utils;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
@@ -221,7 +219,8 @@ namespace Component.BibleView.Objects
 
         /// <summary>
         /// Each view receives the configuration inside BeginInit and EndInit, so the setter does
-        /// not trigger its own refresh. ShowBibleText then redraws the text.
+        /// not trigger its own refresh. ShowBibleText then redraws the text in the translations
+        /// selected now: a new selection replaces the collection under "SelectedBibles".
         /// </summary>
         internal void RefreshViews()
         {
@@ -230,7 +229,7 @@ namespace Component.BibleView.Objects
                 viewContainer.CurrentView.BeginInit();
                 viewContainer.CurrentView.DisplayConfiguration = this.DisplayConfiguration;
                 viewContainer.CurrentView.EndInit();
-                ShowBibleText(this._selectedBibles, this._openDocArgs);
+                ShowBibleText(BibleInfo.GetSelectedBibles(), this._openDocArgs);
             }
         }
     }

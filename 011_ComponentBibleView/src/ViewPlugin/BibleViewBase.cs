@@ -1,8 +1,5 @@
 using System.Windows.Controls;
 using Bible.Common.Actions;
-using Bible.Common.Contracts;
-using Bible.Common.Plugin.Modules;
-using Bible.Common.Plugin.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 using Component.BibleView.Configuration;
 using Component.BibleView.Objects;
