@@ -377,7 +377,7 @@ namespace Component.BibleView.InterlinearView
 								}
 
 								// This includes the current part, so it stays false for a heading
-								// until a Normal, Quote or JesusWord part has come earlier in the
+								// until a Text, Quote or JesusWords part has come earlier in the
 								// same verse.
 								bool isThereNormalText = false;
 								foreach (var versePart in currentChapter.Verses[iVerse].TextParts)

@@ -66,26 +66,6 @@ namespace Component.BibleView.InterlinearView.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        internal static System.Drawing.Bitmap RowView16 {
-            get {
-                object obj = ResourceManager.GetObject("RowView16", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        internal static System.Drawing.Bitmap RowView32 {
-            get {
-                object obj = ResourceManager.GetObject("RowView32", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Interlinear View.
         /// </summary>
         internal static string ComponentViewName {
@@ -109,6 +89,25 @@ namespace Component.BibleView.InterlinearView.Properties {
         internal static string ModuleDescription {
             get {
                 return ResourceManager.GetString("ModuleDescription", resourceCulture);
+            }
+        }
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap RowView16 {
+            get {
+                object obj = ResourceManager.GetObject("RowView16", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap RowView32 {
+            get {
+                object obj = ResourceManager.GetObject("RowView32", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
     }
