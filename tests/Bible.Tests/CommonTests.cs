@@ -113,7 +113,7 @@ public class CommonTests
 	public void MessageChannelsReachTheirSubscribers()
 	{
 		var messages = new List<InfoMessageEventArgs>();
-		InfoMessageEventHandler info = ( s, e ) => messages.Add( e );
+		InfoMessageEventHandler info = ( s, e ) => { if( s == this ) messages.Add( e ); };
 		ExtendCommandEventHandler extend = ( s, e ) => e.AddCommands( new Collection<object> { "Bookmark" } );
 		OpenDocumentEventArgs opened = null;
 		OpenDocumentEventHandler open = ( s, e ) => opened = e;

@@ -13,7 +13,8 @@ public class ModuleCommonTests
 		using var folder = new TempFolder();
 		File.WriteAllText( folder.File( "sqlite3.dll" ), "not an assembly" );
 		var messages = new List<object>();
-		InfoMessageEventHandler handler = ( s, e ) => messages.Add( s );
+		// Other test classes send messages at the same time: only the loader's count.
+		InfoMessageEventHandler handler = ( s, e ) => { if( "Plugin loader".Equals( s ) && e.Message.Contains( folder.Path ) ) messages.Add( s ); };
 		MessengerInfoMessage.GlobalInfoMessage += handler;
 		try
 		{
