@@ -194,7 +194,7 @@ namespace Component.BookCommentary.Creator
                 LocationDesiredRow = 0
             };
             _toolStrips.Add(toolStrip);
-            toolStrip.ToolGroupType = ToolGroupType.Vertical;
+            toolStrip.ToolGroupType = ToolGroupType.Tools;
             toolStrip.ToolGroups = new Collection<ToolGroup>();
             ToolGroup toolGroup = new ToolGroup
             {
@@ -209,8 +209,8 @@ namespace Component.BookCommentary.Creator
                     new ToolButtonDefinition
                     {
                         Width = 50.0,
-                        ImagePosition = ButtonImagePosition.XamlRelative,
-                        PartVisibility = ButtonPartVisibility.Either,
+                        ImagePosition = ButtonImagePosition.Top,
+                        PartVisibility = ButtonPartVisibility.ImageAndText,
                         IsToggleable = false,
                         Header = Resources.BooksConverterButtonHeader,
                         // allows for calling somewhere else

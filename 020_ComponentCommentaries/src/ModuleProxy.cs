@@ -94,8 +94,8 @@ namespace Component.Commentaries
 
                     commentariesPanelShowingButton.DynamicButtonDescription = new ToolButtonDefinition();
                     commentariesPanelShowingButton.DynamicButtonDescription.Width = 50;
-                    commentariesPanelShowingButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageOnly;
-                    commentariesPanelShowingButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+                    commentariesPanelShowingButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+                    commentariesPanelShowingButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     commentariesPanelShowingButton.DynamicButtonDescription.IsToggleable = true;
                     commentariesPanelShowingButton.DynamicButtonDescription.Header = Resources.ButtonHeader;
                     commentariesPanelShowingButton.ToolTip = Resources.ButtonToolTip;
@@ -199,7 +199,7 @@ namespace Component.Commentaries
                 commentariesImg.Stretch = System.Windows.Media.Stretch.None;
                 commentariesImg.EndInit();
 
-                this.DockPanelShowHide(this, new PanelCreationEventArgs(this._commentariessPanel, makeVisible, Resources.TabName, commentariesImg, AllowDockType.Both, COMMENTARIES_PANEL_NAME));
+                this.DockPanelShowHide(this, new PanelCreationEventArgs(this._commentariessPanel, makeVisible, Resources.TabName, commentariesImg, AllowDockType.Right, COMMENTARIES_PANEL_NAME));
             }
         }
 
@@ -211,9 +211,9 @@ namespace Component.Commentaries
         {
             switch (oa.Type)
             {
-                case DocumentType.BIBLE:
-                case DocumentType.XREF:
-                case DocumentType.BOOK:
+                case DocumentType.Bible:
+                case DocumentType.BibleTextRange:
+                case DocumentType.Book:
                     if (oa != null && this._commentariessPanel != null)
                     {
                         this._commentariessPanel.ShowCommentFor(oa.Document, true);

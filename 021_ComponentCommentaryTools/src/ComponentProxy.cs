@@ -55,7 +55,7 @@ namespace Component.CommentaryTools
                 LocationDesiredRow = 0
             };
             _toolStrips.Add(strip1);
-            strip1.ToolGroupType = ToolGroupType.Integral;
+            strip1.ToolGroupType = ToolGroupType.Tools;
             strip1.ToolGroups = new Collection<ToolGroup>();
             ToolGroup group1 = new ToolGroup { Name = Resources.ToolGroupName };
             strip1.ToolGroups.Add(group1);
@@ -66,7 +66,7 @@ namespace Component.CommentaryTools
                 {
                     Width = 50,
                     ImagePosition = ButtonImagePosition.Top,
-                    PartVisibility = ButtonPartVisibility.Full,
+                    PartVisibility = ButtonPartVisibility.ImageAndText,
                     IsToggleable = false,
                     Header = Resources.CommentaryEditorButtonHeaderText,
                     UniqueName = DICTIONARY_EDITOR_NAME,
@@ -94,7 +94,7 @@ namespace Component.CommentaryTools
                 {
                     Width = 50,
                     ImagePosition = ButtonImagePosition.Top,
-                    PartVisibility = ButtonPartVisibility.Full,
+                    PartVisibility = ButtonPartVisibility.ImageAndText,
                     IsToggleable = false,
                     Header = Resources.CommentaryConverterButtonHeaderText,
                     UniqueName = DICTIONARY_IMPORTER_NAME,

@@ -103,7 +103,7 @@ namespace Source.CommentaryData
                     {
                         AvailableCommentaries.Remove(dictionaryToRemove);
                     }
-                    NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, dictionaryToRemove);
+                    NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, dictionaryToRemove);
                 }
                 else
                 {
@@ -114,7 +114,7 @@ namespace Source.CommentaryData
                     {
                         CommentaryManager.DeleteSourceFile(null, bookByName.SourcePath);
                         AvailableCommentaries.Remove(bookByName);
-                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, bookByName);
+                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, bookByName);
                     }
                     else
                     {
@@ -124,7 +124,7 @@ namespace Source.CommentaryData
                         {
                             Path.Combine(CommonFunctions.GetApplicationRootFolder(), GLOBALDICTIONARYSFOLDER)
                         },fileName);
-                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.Deleted, null);
+                        NotifyNumberOfAvailableResourcesChanged(ResourceChangeType.ResourceRemoved, null);
                     }
                 }
             }
@@ -195,7 +195,7 @@ namespace Source.CommentaryData
         /// <summary>
         /// Auxilary variables
         /// </summary>
-        private static ObservableCollection<CommentaryInfo> AvailableCommentaries { get; set; }
+        private static ObservableCollection<CommentaryInfo> AvailableCommentaries { get; set; } = new ObservableCollection<CommentaryInfo>();
 
         /// <summary>
         /// Constructor
@@ -287,9 +287,9 @@ namespace Source.CommentaryData
             {
                 AvailableCommentaries.Add(this);
             }
-            // Added is sent for a new file, and ChangedProperties when an existing file was
+            // ResourceAdded is sent for a new file, and ResourceChanged when an existing file was
             // rewritten.
-            NotifyNumberOfAvailableResourcesChanged(AddToList ? ResourceChangeType.Added : ResourceChangeType.ChangedProperties, this);
+            NotifyNumberOfAvailableResourcesChanged(AddToList ? ResourceChangeType.ResourceAdded : ResourceChangeType.ResourceChanged, this);
         }
 
         #region Comment

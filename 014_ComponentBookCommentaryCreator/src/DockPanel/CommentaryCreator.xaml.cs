@@ -23,9 +23,9 @@ public partial class CommentaryCreator
         this.InitializeComponent();
 
         // load settings and what needs to be here
-        this.Title = Resources.TitleCommentaryCreator;
+        this.Title = Properties.Resources.TitleCommentaryCreator;
 
-        this._txtTitle.Text = Resources.DefaultCommentaryTitle;
+        this._txtTitle.Text = Properties.Resources.DefaultCommentaryTitle;
         
         Collection<ExBookInfo> exBooks = new Collection<ExBookInfo>();
         // Every available book is listed. ExBookInfo starts as selected, so every box starts
@@ -75,7 +75,7 @@ public partial class CommentaryCreator
 
             // If nothing is checked, an empty list is still passed, and the commentary is still
             // created with no comments.
-            importProcessor.ProcessFile(books, _txtTitle.Text, Resources.DefaultLanguageCode);
+            importProcessor.ProcessFile(books, _txtTitle.Text, Properties.Resources.DefaultLanguageCode);
 
             // This runs after ProcessFile returns, which is after the finished handler has already
             // run.
@@ -83,7 +83,7 @@ public partial class CommentaryCreator
             }
         catch (Exception ex)
             {
-            MessengerInfoMessage.SendExceptionMessage(this, Resources.FailedToImportBooksFromText, ex);
+            MessengerInfoMessage.SendExceptionMessage(this, Properties.Resources.FailedToImportBooksFromText, ex);
             }
         }
 
@@ -111,17 +111,17 @@ public partial class CommentaryCreator
         this._btnImport.IsEnabled = true;
 
         // On success e.Message is null.
-        MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? MessageType.Critical : MessageType.Completed);
+        MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? MessageType.error : MessageType.info);
         CommonFunctions.DoEvents();
 
         if (e.IsError)
             {
-            MessageBox.Show(this, Resources.ImportFailedText, Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            MessageBox.Show(this, Properties.Resources.ImportFailedText, Properties.Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
         else
             {
             this._pbImportProgress.Value = 100.0;
-            MessageBox.Show(this, Resources.ImportSucceededText, Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            MessageBox.Show(this, Properties.Resources.ImportSucceededText, Properties.Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
         }
 

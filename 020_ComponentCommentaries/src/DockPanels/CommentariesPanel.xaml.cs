@@ -93,7 +93,7 @@ namespace Component.Commentaries.DockPanels
         {
             if (document != null && this.cmbAvailableDictionaries.SelectedItem != null)
             {
-                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Add comment: {0}", document), MessageType.INFO);
+                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Add comment: {0}", document), MessageType.info);
                 this._requestQueue.Enqueue(document);
                 if (this._newThread == null || this._newThread.IsAlive == false)
                 {
@@ -125,7 +125,7 @@ namespace Component.Commentaries.DockPanels
                     }
                     if (documentToShowCommentFor != null)
                     {
-                        MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Open comment: {0}", documentToShowCommentFor), MessageType.INFO);
+                        MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Open comment: {0}", documentToShowCommentFor), MessageType.info);
                         GetCommentaryFor(documentToShowCommentFor);
                     }
                 }
@@ -171,7 +171,7 @@ namespace Component.Commentaries.DockPanels
                 ApplyBookReferenceLinks();
                 this.rtfComment.ApplyBibleReferenceLinks();
                 sw.Stop();
-                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Commentary {0} formatted in {1}.", commentaryInfo, sw.ElapsedMilliseconds), MessageType.INFO);
+                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Commentary {0} formatted in {1}.", commentaryInfo, sw.ElapsedMilliseconds), MessageType.info);
             }
             else
             {
@@ -333,7 +333,7 @@ namespace Component.Commentaries.DockPanels
             if (this.cmbAvailableDictionaries.SelectedItem != null)
             {
                 CommentaryInfo commentaryInfo = this.cmbAvailableDictionaries.SelectedItem as CommentaryInfo;
-                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format(Properties.Resources.SelectedCommentaryMessage, commentaryInfo.Title), MessageType.INFO);
+                MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format(Properties.Resources.SelectedCommentaryMessage, commentaryInfo.Title), MessageType.info);
                 QueueShowingCommentaryFor(this.DocumentToShowCommentFor);
             }
         }
@@ -374,8 +374,8 @@ namespace Component.Commentaries.DockPanels
                     if (location != null && location.IsValid())
                     {
                         var title = location.GetReadableLocation(true);
-                        MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Open {0}", title), MessageType.INFO);
-                        MessengerOpenDocument.Open(this, new OpenBookDocumentEventArgs(location, Properties.Resources.ModuleName, DocumentType.BOOK, title, CommonFunctions.GetImage(Properties.Resources.Commentaries16), null, null, location.ParagraphNumber));
+                        MessengerInfoMessage.SendMessage(Properties.Resources.ModuleName, string.Format("Open {0}", title), MessageType.info);
+                        MessengerOpenDocument.Open(this, new OpenBookDocumentEventArgs(location, Properties.Resources.ModuleName, DocumentType.Book, title, CommonFunctions.GetImage(Properties.Resources.Commentaries16), null, null, location.ParagraphNumber));
                     }
                 }
             }

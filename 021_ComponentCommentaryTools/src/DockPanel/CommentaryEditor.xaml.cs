@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 
 using Source.CommentaryData;
 using Source.BibleData;
-using CommonProperties = Bible.Common.Properties;
 using ToolProperties = Component.CommentaryTools.Properties;
 using Bible.Common.Data;
 
@@ -90,7 +89,8 @@ namespace Component.CommentaryTools.DockPanel
             // Setting ItemsSource can raise SelectionChanged; the flag stops that from being
             // handled as a user switch.
             _isChangingCommentary = true;
-            Collection<CommentaryInfo> commentaries = CommentaryInfo.FindAvailableCommentaries();
+            // A copy: saving the info clears the shared list, which must not empty the combo.
+            Collection<CommentaryInfo> commentaries = new Collection<CommentaryInfo>(CommentaryInfo.FindAvailableCommentaries().ToList());
             cmbCommentaries.ItemsSource = commentaries;
             _isChangingCommentary = false;
             CultureInfo[] cInfo = CultureInfo.GetCultures(CultureTypes.NeutralCultures);
@@ -287,13 +287,14 @@ namespace Component.CommentaryTools.DockPanel
 
         private void CommentaryInfoChanged(object sender, TextChangedEventArgs e)
         {
-            // Any edit to the name or description text marks the commentary info for saving.
-            _commentaryInfoChanged = true;
+            // Any edit to the title or code text marks the commentary info for saving. The text
+            // the bindings set for another chosen commentary is no edit.
+            _commentaryInfoChanged |= ((Control)sender).IsKeyboardFocusWithin;
         }
 
         private void cmbLanguages_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            _commentaryInfoChanged = true;
+            _commentaryInfoChanged |= ((Control)sender).IsKeyboardFocusWithin;
         }
         #endregion
 

@@ -54,7 +54,7 @@ namespace Component.CommentaryTools.DockPanel
 						break;
 					default:
 						string info = string.Format(Properties.Resources.FailedToImportCommentaryMessage, this._txtFilePath.Text.Trim());
-						MessengerInfoMessage.SendMessage(this, info, MessageType.Error);
+						MessengerInfoMessage.SendMessage(this, info, MessageType.error);
 						break;
 				}
 
@@ -98,18 +98,18 @@ namespace Component.CommentaryTools.DockPanel
 		{
 			this._btnCancel.IsEnabled = true;
 			this._btnImport.IsEnabled = true;
-			MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? MessageType.Error : MessageType.Ok);
+			MessengerInfoMessage.SendMessage(this, e.Message, e.IsError ? MessageType.error : MessageType.info);
 			CommonFunctions.DoEvents();
 			if (e.IsError)
 			{
 				string info = string.Format(Properties.Resources.FailedToImportCommentaryMessage, this._txtFilePath.Text.Trim());
-				MessengerInfoMessage.SendMessage(this, info, MessageType.Error);
+				MessengerInfoMessage.SendMessage(this, info, MessageType.error);
 				MessageBox.Show(this, info, Properties.Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Information);
 				return;
 			}
 
 			this._pbImportProgress.Value = 100;
-			MessengerInfoMessage.SendMessage(this, Properties.Resources.ImportSucceededText, MessageType.Ok);
+			MessengerInfoMessage.SendMessage(this, Properties.Resources.ImportSucceededText, MessageType.info);
 			MessageBox.Show(this, Properties.Resources.ImportSucceededText, Properties.Resources.ImportText, MessageBoxButton.OK, MessageBoxImage.Information);
 		}
 

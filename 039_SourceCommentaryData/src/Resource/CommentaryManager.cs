@@ -313,9 +313,9 @@ namespace Source.CommentaryData.Resource
                                 // rows with the same id only add location data.
                                 comment.CommentText = SqlCeDataManagerSupport.GetString(databaseReader, "Text");
                                 comment.CommentTitle = SqlCeDataManagerSupport.GetString(databaseReader, "Header");
+                                comment.Location = new VerseRangeCollection();
                             }
 
-                            comment.Location = new VerseRangeCollection();
                             VerseNumber verseFrom = new VerseNumber(SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromBook"),
                                                                     SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromChapter"),
                                                                     SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromVerse"));
@@ -324,6 +324,12 @@ namespace Source.CommentaryData.Resource
                                                                     SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "ToVerse"));
                             comment.Location.Add(new VerseRange(verseFrom, verseTo));
                         }
+                    }
+                    // The query gives only the ranges that hold the verse. Each comment gets all
+                    // its ranges, so an update of a shown comment keeps the others.
+                    foreach (Comment foundComment in comments)
+                    {
+                        foundComment.Location = ReadCommentLocation(connection, foundComment.CommentId);
                     }
                     connection.Close();
                 }
@@ -340,6 +346,29 @@ namespace Source.CommentaryData.Resource
                 return null;
             }
             return comments;
+        }
+
+        /// <summary>
+        /// Reads every range of one comment.
+        /// </summary>
+        private static VerseRangeCollection ReadCommentLocation(SqlCeConnection connection, Guid commentId)
+        {
+            VerseRangeCollection location = new VerseRangeCollection();
+            SqlCeCommand sqlCommand = new SqlCeCommand("SELECT FromBook, FromChapter, FromVerse, ToBook, ToChapter, ToVerse FROM CommentLocation WHERE CommentId = @CommentId", connection);
+            SqlCeDataManagerSupport.AddSqlParameter(sqlCommand, "@CommentId", commentId);
+            using (SqlCeDataReader databaseReader = sqlCommand.ExecuteReader())
+            {
+                while (databaseReader.Read())
+                {
+                    location.Add(new VerseRange(new VerseNumber(SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromBook"),
+                                                                SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromChapter"),
+                                                                SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "FromVerse")),
+                                                new VerseNumber(SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "ToBook"),
+                                                                SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "ToChapter"),
+                                                                SqlCeDataManagerSupport.GetNullableInt32(databaseReader, "ToVerse"))));
+                }
+            }
+            return location;
         }
 
         /// <summary>
