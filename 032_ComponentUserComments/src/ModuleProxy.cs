@@ -108,7 +108,7 @@ namespace Component.UserComments
                     CommandToolItem button = new CommandToolItem();
                     button.DynamicButtonDescription = new ToolButtonDefinition();
                     button.DynamicButtonDescription.Width = 50;
-                    button.DynamicButtonDescription.ImagePosition = ButtonImagePosition.RightOfText;
+                    button.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Right;
                     button.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
                     button.DynamicButtonDescription.IsToggleable = true;
                     button.DynamicButtonDescription.Header = Properties.Resources.ButtonHeader;
@@ -147,6 +147,11 @@ namespace Component.UserComments
         /// </summary>
         public void Closing()
         {
+            // The comment being edited is otherwise saved only when another document is shown.
+            if (_userCommentsPanel != null)
+            {
+                _userCommentsPanel.SaveCurrentComment();
+            }
         }
 
         /// <summary>
@@ -296,7 +301,7 @@ namespace Component.UserComments
         {
             get
             {
-                // Built once. Save and SaveAll share one callback, so both produce the same
+                // Built once. Save and SaveAs share one callback, so both produce the same
                 // response for the single editor.
                 if (_commonCommands == null)
                 {
@@ -308,7 +313,7 @@ namespace Component.UserComments
                     _commonCommands.Add(cmd);
 
                     cmd = new SupportedCommand();
-                    cmd.SupportedCommandType = CommandType.SaveAll;
+                    cmd.SupportedCommandType = CommandType.SaveAs;
                     cmd.QueryEnableCommmand = QueryEnableCommmand;
                     cmd.ExecuteCommand = SaveCallbackFunction;
                     _commonCommands.Add(cmd);
@@ -331,7 +336,7 @@ namespace Component.UserComments
         {
             // This returns the editor control, RTF content type and a default name ending in .rtf;
             // it writes nothing itself.
-            return new ExecuteCommandResponse(true, _userCommentsPanel.CommentWindow, ContentType.RichText, Properties.Resources.DefaultFileName + ".rtf");
+            return new ExecuteCommandResponse(true, _userCommentsPanel.CommentWindow, ContentType.RtfControl, Properties.Resources.DefaultFileName + ".rtf");
         }
 
         /// <summary>
@@ -341,7 +346,7 @@ namespace Component.UserComments
         private ExecuteCommandResponse PrintCallbackFunction()
         {
             // Print passes the editor's own FileName instead of the default save name.
-            return new ExecuteCommandResponse(true, _userCommentsPanel.CommentWindow, ContentType.RichText, _userCommentsPanel.CommentWindow.FileName);
+            return new ExecuteCommandResponse(true, _userCommentsPanel.CommentWindow, ContentType.RtfControl, _userCommentsPanel.CommentWindow.FileName);
         }
 
         /// <summary>
@@ -358,7 +363,7 @@ namespace Component.UserComments
                 switch (type)
                 {
                     case CommandType.Save:
-                    case CommandType.SaveAll:
+                    case CommandType.SaveAs:
                     case CommandType.Print:
                         return _userCommentsPanel.CommentWindow.IsEnabled;
                 }

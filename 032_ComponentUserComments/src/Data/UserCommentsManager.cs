@@ -108,6 +108,42 @@ namespace Component.UserComments.Data
         }
 
         /// <summary>
+        /// Gets all the comments of one type.
+        /// </summary>
+        /// <param name="commentType">The type of the comments.</param>
+        /// <returns></returns>
+        public static Collection<UserComment> GetAllComments(CommentType commentType)
+        {
+            string connectionString = CreateLocalConnectionString();
+            Collection<UserComment> comments = new Collection<UserComment>();
+
+            using (SqlCeConnection connection = new SqlCeConnection(connectionString))
+            {
+                SqlCeCommand command = new SqlCeCommand("SELECT Location, Type, FormattedComment, TextComment FROM UserComment WHERE Type=@1", connection);
+                command.Parameters.AddWithValue("@1", commentType.TypeValue);
+
+                connection.Open();
+
+                using (SqlCeDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        UserComment comment = new UserComment();
+                        comment.Location = reader.GetString(0);
+                        comment.Type = new CommentType(reader.GetInt32(1));
+                        comment.FormattedText = reader.GetString(2);
+                        comment.Text = reader.GetString(3);
+                        comments.Add(comment);
+                    }
+                }
+
+                connection.Close();
+            }
+
+            return comments;
+        }
+
+        /// <summary>
         /// Creates the local connection string.
         /// </summary>
         /// <returns></returns>

@@ -83,7 +83,7 @@ namespace Component.UserComments.DockPanels
         /// <summary>
         /// Saves the current comment.
         /// </summary>
-        private void SaveCurrentComment()
+        internal void SaveCurrentComment()
         {
             if (DocumentToShowCommentFor != null)
             {
