@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 
 using Bible.Common;
 using Bible.Common.Actions;
-using Bible.Common.Commands;
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 using Bible.Common.XML;
@@ -207,7 +206,7 @@ namespace Component.WelcomeView
                 image.EndInit();
 
                 DockPanelShowHide(this, new PanelCreationEventArgs(_welcomeViewPanel, makeVisible, Resources.ViewName, image, 
-                                                                   AllowDockType.Float, WELCOME_PANEL_NAME));
+                                                                   AllowDockType.Center, WELCOME_PANEL_NAME));
                 }
             }
 

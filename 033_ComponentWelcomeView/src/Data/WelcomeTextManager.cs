@@ -213,19 +213,19 @@ namespace Component.WelcomeView.Data
 
 
         /// <summary>
-        /// Any exception from the upgrade gives false, so callers stop instead of retrying.
+        /// A failed upgrade, or any exception from it, gives false, so callers stop instead of
+        /// retrying.
         /// </summary>
         private static bool FixDatabase()
             {
             try
                 {
-                SqlCeDataManagerSupport.UpgradeDatabase(DataSource);
+                return SqlCeDataManagerSupport.UpgradeDatabase(DataSource);
                 }
             catch
                 {
                 return false;
                 }
-            return true;
             }
 
         /// <summary>

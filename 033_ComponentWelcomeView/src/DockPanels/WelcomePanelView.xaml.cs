@@ -63,9 +63,9 @@ namespace Component.WelcomeView.DockPanels
                         // ranges.
                         string topic = currentBible.Title + ", " + textRanges.ToString(false);
                         
-                        MessengerInfoMessage.SendMessage(Component.WelcomeView.Properties.Resources.ModuleName, string.Format(Component.WelcomeView.Properties.Resources.OpenMessageText, topic), MessageType.Information);
+                        MessengerInfoMessage.SendMessage(Component.WelcomeView.Properties.Resources.ModuleName, string.Format(Component.WelcomeView.Properties.Resources.OpenMessageText, topic), MessageType.info);
                         MessengerOpenDocument.Open(Component.WelcomeView.Properties.Resources.ModuleName, new OpenBibleDocumentEventArgs(textRanges[0].VerseFrom,
-                            Component.WelcomeView.Properties.Resources.ModuleName, DocumentType.Text_Bible_Files, topic, CommonFunctions.GetImage(Component.WelcomeView.Properties.Resources.WelcomeView16),
+                            Component.WelcomeView.Properties.Resources.ModuleName, DocumentType.Bible, topic, CommonFunctions.GetImage(Component.WelcomeView.Properties.Resources.WelcomeView16),
                             null, textRanges, null));
                         }
                     }
@@ -89,9 +89,10 @@ namespace Component.WelcomeView.DockPanels
         /// <param name="e"></param>
         private void _chkDoNotShowAnyMore_Checked(object sender, RoutedEventArgs e)
             {
-            // An unchecked or indeterminate box both raise false.
+            // The box says "don't show": a ticked box raises false, an unchecked or indeterminate
+            // one true.
             if (ShowAtStartup != null)
-                ShowAtStartup(_chkDoNotShowAnyMore.IsChecked == true);
+                ShowAtStartup(_chkDoNotShowAnyMore.IsChecked != true);
             }
 
         /// <summary>
