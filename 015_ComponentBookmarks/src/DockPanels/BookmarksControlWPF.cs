@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Bible.Common;
 using Bible.Common.Actions;
-using Bible.Common.Controls;
-using Bible.Common.Extensions;
 using Component.Bookmarks.Controls;
 using Component.Bookmarks.Data;
 using Component.Bookmarks.Events;
@@ -92,11 +90,11 @@ namespace Component.Bookmarks.DockPanels
         /// </summary>
         private void MessengerExtendCommand_Results(string senderName, ExtendCommandEventArgs e)
         {
-            if (e.CommandTypeToExtend == CommandToExtendType.ContextMenu && e.Document != null)
+            if (e.CommandTypeToExtend == CommandToExtendType.Menu && e.Document != null)
             {
-                if (e.DocumentType == DocumentType.BibleChapterTab  || e.DocumentType == DocumentType.TextOnly
-                       || e.DocumentType == DocumentType.BibleInterlinear || e.DocumentType == DocumentType.TossWalkGoldFileControl
-                    || e.DocumentType == DocumentType.BookChapterTab || e.DocumentType == DocumentType.VerseOrganizer
+                if (e.DocumentType == DocumentType.Bible  || e.DocumentType == DocumentType.Text
+                       || e.DocumentType == DocumentType.BibleTextRange || e.DocumentType == DocumentType.OtherFile
+                    || e.DocumentType == DocumentType.Book || e.DocumentType == DocumentType.Other
                    )
                 {
                     // Stored before the group check, so it is replaced even when no menu entry is
@@ -174,9 +172,8 @@ namespace Component.Bookmarks.DockPanels
 
             switch (this._documentToBeBookmarked.DocumentType)
             {
-                case DocumentType.BibleChapterTab:
-                case DocumentType.BibleInterlinear:
-                case DocumentType.StudentBibleControl:
+                case DocumentType.Bible:
+                case DocumentType.BibleTextRange:
                     // Only verse-shaped documents set Location and Type; any other object leaves
                     // both unset.
                     if (this._documentToBeBookmarked.Document is Source.BibleData.VerseNumber
@@ -190,8 +187,7 @@ namespace Component.Bookmarks.DockPanels
 
                     break;
 
-                case DocumentType.BookChapterTab:
-                case DocumentType.StudentBookControl:
+                case DocumentType.Book:
                     // IBookLocalizable is tried before BookLocation. Type is set to BookLocation
                     // even when neither matches and Location stays unset.
                     IBookLocalizable bookLocalizable = this._documentToBeBookmarked.Document as Source.BookData.IBookLocalizable;
@@ -213,7 +209,7 @@ namespace Component.Bookmarks.DockPanels
                     bookmark.Type = BookmarkType.BookLocation;
                     break;
 
-                case DocumentType.TextOnly:
+                case DocumentType.Text:
                     // Text from the request takes precedence; Document.ToString() is used only
                     // when that text is empty.
                     if (string.IsNullOrEmpty(bookmark.Text))
@@ -228,10 +224,8 @@ namespace Component.Bookmarks.DockPanels
 
                     break;
 
-                case DocumentType.ExternalFile:
-                case DocumentType.ExternalApplication:
-                case DocumentType.StudentLegacyFileControl:
-                case DocumentType.TossWalkGoldFileControl:
+                case DocumentType.FilePath:
+                case DocumentType.OtherFile:
                     // These types expect Document to be a string path; the direct cast throws on
                     // any other type.
                     string path = (string)this._documentToBeBookmarked.Document;
@@ -246,7 +240,7 @@ namespace Component.Bookmarks.DockPanels
 
                     break;
 
-                case DocumentType.ExternalWebAddress:
+                case DocumentType.WebAddress:
                     if (this._documentToBeBookmarked.Document is String)
                     {
                         string address = (string)this._documentToBeBookmarked.Document;
@@ -264,19 +258,11 @@ namespace Component.Bookmarks.DockPanels
                     break;
 
                 // These types yield a bookmark with only Name and, if given, Text.
-                case DocumentType.BibleStudy:
+                case DocumentType.Other:
                     break;
-                case DocumentType.BibleStory:
+                case DocumentType.Phrase:
                     break;
-                case DocumentType.LexiconSearchByBook:
-                    break;
-                case DocumentType.Lexicon:
-                    break;
-                case DocumentType.StudyNote:
-                    break;
-                case DocumentType.VerseOrganizer:
-                    break;
-                case DocumentType.BibleLessonPlan:
+                case DocumentType.Comment:
                     break;
                 case DocumentType.DictionaryEntry:
                     break;
@@ -418,7 +404,7 @@ namespace Component.Bookmarks.DockPanels
                 BookmarkGroup groupNode = _treeBookmarks.SelectedItem as BookmarkGroup;
 
                 // Requires both the BookmarkGroup type and a Group node type.
-                if (groupNode != null && groupNode.NodeType == BookmarkType.Group)
+                if (groupNode != null && groupNode.NodeType == BookmarkNodeType.Group)
                 {
                     // No prefilled bookmark is passed from the toolbar.
                     OpenBookmarkItemEditorToAddBookmark(groupNode, null);
