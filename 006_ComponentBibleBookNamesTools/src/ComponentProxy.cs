@@ -77,7 +77,7 @@ namespace Component.BibleBookNamesTools
             };
             _toolStrips.Add(commandStrip);
 
-            commandStrip.ToolGroupType = ToolGroupType.Command;
+            commandStrip.ToolGroupType = ToolGroupType.Tools;
             commandStrip.ToolGroups = new Collection<ToolGroup>();
 
             // ToolGroup
@@ -96,7 +96,7 @@ namespace Component.BibleBookNamesTools
             commandItem.DynamicButtonDescription = new ToolButtonDefinition();
             commandItem.DynamicButtonDescription.Width = 50;
             commandItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
-            commandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            commandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndText;
             commandItem.DynamicButtonDescription.IsToggleable = false;
             commandItem.DynamicButtonDescription.Header = Properties.Resources.BooksNamesEditorButtonHeader;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.Common;
 using System.Data.SqlServerCe;
+using System.IO;
 using Bible.Common.Data;
 using Bible.Data.Common;
 using Source.BibleBookNamesData.Properties;
@@ -17,7 +18,7 @@ namespace Source.BibleBookNamesData.Data
 
         internal static Collection<NameVersionList> ReadBookNames(bool upgradeIfOld = true)
         {
-            string connectionString = SqlCeDataManagerSupport.CreateConnectionString(_sourceLocation);
+            string connectionString = DoesDbExist();
             var nameVersions = new Collection<NameVersionList>();
 
             // Rows come back ordered by BookId, so the collection is built in book order.
@@ -99,7 +100,7 @@ namespace Source.BibleBookNamesData.Data
             // A null argument is rejected before the connection is opened, so nothing is deleted.
             if (bookNameVersions == null) { throw new ArgumentNullException("bookNameVersions"); }
 
-            string connectionString = SqlCeDataManagerSupport.CreateConnectionString(_sourceLocation);
+            string connectionString = DoesDbExist();
 
             // The delete and all inserts run in one transaction. If anything throws before
             // Complete, disposing the scope rolls everything back and the previously stored names
@@ -134,6 +135,31 @@ namespace Source.BibleBookNamesData.Data
                 scope.Complete();
                 connection.Close();
             }
+        }
+
+        /// <summary>
+        /// Creates the database file with its table when it does not exist yet; an existing file is
+        /// used as it stands.
+        /// </summary>
+        private static string DoesDbExist()
+        {
+            string connectionString = SqlCeDataManagerSupport.CreateConnectionString(_sourceLocation);
+            if (!File.Exists(_sourceLocation))
+            {
+                new SqlCeEngine(connectionString).CreateDatabase();
+                try
+                {
+                    SqlCeDataManagerSupport.RunNonQuerySQL(connectionString, new Collection<string>
+                    {
+                        "CREATE TABLE [BookNames] \r\n(\r\n  [BookId] int  NOT NULL  \r\n, [Names] nvarchar(4000) NULL  \r\n);"
+                    });
+                }
+                catch (Exception ex)
+                {
+                    throw new SourceReadingException(Resources.CouldNotReadBookChaptersError, ex);
+                }
+            }
+            return connectionString;
         }
     }
 }
