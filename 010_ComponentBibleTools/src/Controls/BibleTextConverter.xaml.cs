@@ -87,7 +87,7 @@ namespace Component.BibleTools.Controls
 
                     _txtImportedFile.Text = string.Empty;
                     _txtImportedFile.Text += string.Format(Properties.Resources.ImportStartedText, _txtFilePath.Text);
-                    MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.ImportStartedText, _txtFilePath.Text), MessageType.Information);
+                    MessengerInfoMessage.SendMessage(this, string.Format(Properties.Resources.ImportStartedText, _txtFilePath.Text), MessageType.info);
                     // Subscribe before ProcessFile. Both processors raise these events without a
                     // null check.
                     processor.ImportFinished += importProcessor_ImportFinished;
@@ -134,7 +134,7 @@ namespace Component.BibleTools.Controls
 
             if (!string.IsNullOrEmpty(e.Message))
             {
-                MessengerInfoMessage.SendMessage(this, _importStopWatch.ElapsedMilliseconds.ToString() + " - " + e.Message, e.IsError ? MessageType.Error : MessageType.Information);
+                MessengerInfoMessage.SendMessage(this, _importStopWatch.ElapsedMilliseconds.ToString() + " - " + e.Message, e.IsError ? MessageType.error : MessageType.info);
                 _txtImportedFile.Text += "\r\n" + e.Message;
             }
 

@@ -140,7 +140,7 @@ namespace Component.BibleTools.Controls
             if (LbChapterVerses.SelectedItem != null) {
                 VerseText verse = LbChapterVerses.SelectedItem as VerseText;
                 if (verse != null) {
-                    verse.TextParts.Add(new TextPart("", TextPartType.Undefined));
+                    verse.TextParts.Add(new TextPart("", TextPartType.Text));
                     LbVerseParts.ItemsSource = null;
                     LbVerseParts.ItemsSource = verse.TextParts;
                     _documentChanged = true;

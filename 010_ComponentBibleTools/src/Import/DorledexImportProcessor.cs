@@ -136,13 +136,13 @@ namespace Component.BibleTools.Import
                             switch (verse.Name.LocalName)
                             {
                                 case "VERS":
-                                    versePart.TextType = TextPartType.Normal;
+                                    versePart.TextType = TextPartType.Text;
                                     break;
                                 case "CAPTION":
-                                    versePart.TextType = TextPartType.Heading;
+                                    versePart.TextType = TextPartType.MidTextTitle;
                                     break;
                                 default:
-                                    versePart.TextType = TextPartType.Normal;
+                                    versePart.TextType = TextPartType.Text;
                                     break;
                             }
                             versePart.Text = PrepareVersePartText(verse, chapterVerse.Location.Book.Value);
@@ -251,7 +251,7 @@ namespace Component.BibleTools.Import
             newBible.PsalmName = "PS";
             newBible.ChapterName = "C";
             newBible.VerseName = "V";
-            newBible.NumberingType = NumberingType.Normal;
+            newBible.NumberingType = NumberingType.Arabic;
 
             var versionAttribute = informationNode.Parent.Attribute("version");
             if (versionAttribute != null)

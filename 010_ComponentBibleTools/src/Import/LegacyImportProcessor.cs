@@ -224,11 +224,11 @@ namespace Component.BibleTools.Import
                         // "0" means normal numbering. Any other value means continuous numbering.
                         if (saBookData[1] == "0")
                         {
-                            bibleInfo.NumberingType = NumberingType.Normal;
+                            bibleInfo.NumberingType = NumberingType.Arabic;
                         }
                         else
                         {
-                            bibleInfo.NumberingType = NumberingType.Continuously;
+                            bibleInfo.NumberingType = NumberingType.Roman;
                         }
                         break;
                 }
