@@ -257,8 +257,9 @@ namespace Component.BibleTools.Import
             if (versionAttribute != null)
             {
                 // Version requires at least "major.minor". A value such as "2" throws and fails
-                // the import.
-                newBible.Version = new Version(versionAttribute.Value);
+                // the import. The Bible stores all four parts, so missing ones become 0.
+                var version = new Version(versionAttribute.Value);
+                newBible.Version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
             }
 
             return newBible;
