@@ -74,7 +74,7 @@ public class BibleToolsTests
 	/// step is not reached.
 	/// </summary>
 	[Fact]
-	public void LegacyImportSavesTheBibleDetailsAndBooksBeforeTheVerseStep()
+	public void LegacyImportReadsTheBooksAndSavesTheDetailsBeforeTheVerseStep()
 	{
 		try
 		{
