@@ -136,13 +136,13 @@ namespace Component.BibleTools.Import
                             switch (verse.Name.LocalName)
                             {
                                 case "VERS":
-                                    versePart.TextType = TextPartType.Normal;
+                                    versePart.TextType = TextPartType.Text;
                                     break;
                                 case "CAPTION":
-                                    versePart.TextType = TextPartType.Heading;
+                                    versePart.TextType = TextPartType.MidTextTitle;
                                     break;
                                 default:
-                                    versePart.TextType = TextPartType.Normal;
+                                    versePart.TextType = TextPartType.Text;
                                     break;
                             }
                             versePart.Text = PrepareVersePartText(verse, chapterVerse.Location.Book.Value);
@@ -251,14 +251,15 @@ namespace Component.BibleTools.Import
             newBible.PsalmName = "PS";
             newBible.ChapterName = "C";
             newBible.VerseName = "V";
-            newBible.NumberingType = NumberingType.Normal;
+            newBible.NumberingType = NumberingType.Arabic;
 
             var versionAttribute = informationNode.Parent.Attribute("version");
             if (versionAttribute != null)
             {
                 // Version requires at least "major.minor". A value such as "2" throws and fails
-                // the import.
-                newBible.Version = new Version(versionAttribute.Value);
+                // the import. The Bible stores all four parts, so missing ones become 0.
+                var version = new Version(versionAttribute.Value);
+                newBible.Version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
             }
 
             return newBible;
