@@ -12,7 +12,7 @@ namespace Bible.Tests;
 /// the SQL CE stand-in. Bibles go to the test output folder's Bibles\ (the program folder), each
 /// test with its own codes; tests that use that folder belong in this collection.
 /// </summary>
-[Collection( "Bibles folder" )]
+[Collection( "Bible data" )]
 public class BibleToolsTests
 {
 	static readonly string BiblesFolder = Path.Combine( CommonFunctions.GetApplicationRootFolder(), "Bibles" );
