@@ -436,12 +436,18 @@ namespace Source.BibleData
         public Chapter GetChapter(VerseNumber chapterNumber)
         {
             BibleBook book = BibleBooks == null ? null : BibleBooks.FirstOrDefault(b => b.Code != null && b.Code.Book == chapterNumber.Book);
-            if (book == null || book.ChapterCount < chapterNumber.Chapter)
+            if (book == null)
             {
                 return new Chapter(new VerseNumber(chapterNumber.Book, chapterNumber.Chapter, null), null);
             }
 
             book.Bible = this;
+            if (book.ChapterCount < chapterNumber.Chapter)
+            {
+                // Past the book's last chapter: the book, which the views need, with no verses
+                return new Chapter(new Collection<VerseText>(), new VerseNumber(chapterNumber.Book, chapterNumber.Chapter, null), book);
+            }
+
             return book.GetChapter(chapterNumber.Chapter);
         }
 

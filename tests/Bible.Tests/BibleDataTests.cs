@@ -136,7 +136,7 @@ public class BibleDataTests : IClassFixture<SavedBibleFixture>
 	}
 
 	[Fact]
-	public void GetChapterOfABookTheTranslationLacksHasNoBookAndNoVerses()
+	public void GetChapterHasTheBookWhenTheTranslationHasItAndNoVersesPastItsEnd()
 	{
 		var bible = FindSaved();
 
@@ -144,6 +144,11 @@ public class BibleDataTests : IClassFixture<SavedBibleFixture>
 		Assert.Null( missing.BibleBook );
 		Assert.Null( missing.Verses );
 		Assert.Equal( 1, missing.ChapterNumber );
+
+		// Past the book's last chapter (John 30) the views still need the book.
+		var pastEnd = bible.GetChapter( N( 3, 30 ) );
+		Assert.Equal( ("John", SavedBibleFixture.Code), (pastEnd.BibleBook.FullName, pastEnd.TranslationCode) );
+		Assert.Empty( pastEnd.Verses );
 
 		var present = bible.GetChapter( N( 2, 1 ) );
 		Assert.Equal( "Exodus", present.BibleBook.FullName );
