@@ -42,6 +42,12 @@ namespace Source.BibleData
         private static readonly Regex TypedBookRegex = new Regex(@"^\s*(?<book>(\d\s*)?[^\d\s;,:\-][^\d;,:]*?)\s*(?<numbers>\d.*)$");
 
         /// <summary>
+        /// A word or punctuation ahead of the book name that came with a found reference ("e Jn 3:16"
+        /// of "see Jn 3:16", ": Jn 3:16"); a leading number is part of the name.
+        /// </summary>
+        private static readonly Regex LeadingWordRegex = new Regex(@"^\s*[^\s\d]\S*\s+");
+
+        /// <summary>
         /// Get available Bibles from the Bibles folder (and its subfolders); the same list
         /// instance is returned until a change notification clears it.
         /// </summary>
@@ -96,7 +102,8 @@ namespace Source.BibleData
         /// Parses typed references such as "Jn 3:16", "1 Cor 13:4-7, 9", "Rev 2:8-3:1; 12" or
         /// "JN5:4". Ranges are separated by ';' and verses by ','; a number standing alone after
         /// ';' or a book name is a chapter. Book names are looked up in the leading translation,
-        /// then in the alternative book names. Returns null when the text can't be parsed.
+        /// then in the alternative book names; a word or punctuation ahead of an unknown name is
+        /// skipped ("see Jn 3:16"). Returns null when the text can't be parsed.
         /// </summary>
         public static VerseRangeCollection ParseTypedVerseText(string text)
         {
@@ -124,7 +131,9 @@ namespace Source.BibleData
 
                 if (book == null)
                 {
-                    return null;
+                    // The name may stand at the end of a prefix: try again without its first word
+                    string afterWord = LeadingWordRegex.Replace(text, "");
+                    return afterWord != text ? ParseTypedVerseText(afterWord) : null;
                 }
 
                 // Chapter for a bare number; null while a bare number means a chapter.

@@ -154,6 +154,7 @@ public class CommentaryTests : IDisposable
 		book.Chapters.Add( chapter );
 		chapter.TextItems.Add( new ChapterText { Text = "No reference here.", Type = BookTextType.ParagraphText } );
 		chapter.TextItems.Add( new ChapterText { Text = "God so loved the world (Jn 3:16).", Type = BookTextType.ParagraphText } );
+		chapter.TextItems.Add( new ChapterText { Text = "See Jn 3:17; 4 and compare: Heb 11:3.", Type = BookTextType.ParagraphText } );
 		chapter.SaveChapterInformation();
 		Component.BookCommentary.Creator.DockPanel.ImportFinishedEventArgs finished = null;
 		var creator = new Component.BookCommentary.Creator.DockPanel.BookCommentaryCreator();
@@ -169,5 +170,11 @@ public class CommentaryTests : IDisposable
 		var link = new BookLocation( comment.CommentText );
 		Assert.True( link.IsValid() );
 		Assert.Equal( "Cited; Love", link.GetReadableLocation() );
+		// References after a word (with its "; 4" continuation) and after a colon.
+		foreach( var (verse, location) in new[] { (N( 43, 3, 17 ), "043003017"), (N( 43, 4, 1 ), "043004"), (N( 58, 11, 3 ), "058011003") } )
+		{
+			var found = Assert.Single( commentary.GetCommentFor( verse ) );
+			Assert.Equal( ("TCMBK|0|2", location), (found.CommentText, found.Location.ToString()) );
+		}
 	}
 }
