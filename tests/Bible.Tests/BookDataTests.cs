@@ -140,6 +140,8 @@ public class BookDataTests
 			Assert.Equal( new[] { "BDSRCH|0|0", "BDSRCH|0|1", "BDSRCH|1|1" }, found.Select( t => t.ResourceLocation.ToString() ) );
 			Assert.Same( book.Chapters[0], found[0].ParentChapter );
 			Assert.Equal( new[] { "the GRACE of God" }, Search( "GR*E", true ).Select( t => t.Text ) );
+			// A wildcard stays inside a word, as 016 highlights it: "nothing here" is no hit.
+			Assert.Equal( new[] { "Grace and peace", "the GRACE of God", "a grape" }, Search( "g*e", false ).Select( t => t.Text ) );
 			Assert.Equal( new[] { "Grace and peace", "Łaska wam" }, Search( "peace łaska", false ).Select( t => t.Text ) );
 			Assert.Empty( Search( "łaska", true ) );
 		}

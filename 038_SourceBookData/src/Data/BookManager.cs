@@ -306,7 +306,8 @@ namespace Source.BookData.Data
 
         /// <summary>
         /// Finds the texts holding any of the phrase's words (quoted words stay one phrase).
-        /// * and % stand for any run of characters, ? and _ for one. SQL LIKE picks candidates
+        /// * and % stand for any run of word characters (as the search panel highlights them), ? and
+        /// _ for one character. SQL LIKE picks candidates
         /// ignoring case; a regex then keeps the matches, honouring case when asked. Each result
         /// hangs on the searched book's own chapter object.
         /// </summary>
@@ -322,7 +323,7 @@ namespace Source.BookData.Data
                     return foundTexts;
                 }
 
-                string pattern = string.Join("|", words.Select(w => Regex.Escape(w).Replace(@"\*", ".*").Replace("%", ".*")
+                string pattern = string.Join("|", words.Select(w => Regex.Escape(w).Replace(@"\*", @"[\w\d]*").Replace("%", @"[\w\d]*")
                                                                                    .Replace(@"\?", ".").Replace("_", ".")));
                 Regex regEx = new Regex(pattern, searchParameters.CaseSensitiveSearch ? RegexOptions.None : RegexOptions.IgnoreCase);
 
