@@ -96,8 +96,7 @@ namespace Component.Images.DockPanels
         {
             // Get the sources
             var imagesLocation = Path.Combine(CommonFunctions.GetApplicationRootFolder(), IMAGES_FOLDER);
-            // Fills LocalFiles. A sub-folder's source is added before its parent's, because the
-            // recursion runs before the parent source is added.
+            // Fills LocalFiles. A folder's source is added before its sub-folders' sources.
             this.GetImagesFiles(imagesLocation);
 
             // Merge the images based on existing ones
@@ -207,15 +206,19 @@ namespace Component.Images.DockPanels
                             sequence++;
                         }
                     }
-
-                    // Sub-folders are scanned only when this folder had no layout file.
-                    this.GetImagesFiles(innerDirectory);
                 }
 
                 // Folders that produced no items are not kept, so nothing is saved for them.
                 if (localSource.LocalImagesGroups != null && localSource.LocalImagesGroups.Count > 0)
                 {
                     this.LocalFiles.Add(localSource);
+                }
+
+                // Sub-folders are scanned only when this folder had no layout file, after its own entry,
+                // so the merge writes their items into this folder's layout.
+                if (!localSource.LoadedFromConfiguration)
+                {
+                    this.GetImagesFiles(innerDirectory);
                 }
             }
         }

@@ -206,7 +206,7 @@ namespace Component.Multimedia.DockPanels
                 SourceFileLocation sourceFile = new SourceFileLocation();
                 sourceFile.Location = configFile;
                 // A folder with a description is taken from that file alone. Its subfolders are
-                // not scanned, because the recursion runs only in the other branch.
+                // not scanned, because the recursion runs only for a folder without one.
                 if (IO.File.Exists(configFile))
                 {//The configuration file exists, we have description
                     sourceFile.LocalMultimediaGroups =
@@ -268,14 +268,18 @@ namespace Component.Multimedia.DockPanels
                             mediaFileIndex++;
                         }
                     }
-                    // Each subfolder becomes its own entry with its own description file.
-                    GetMultimediaFiles(subDir);
                 }
                 // Entries with no items are dropped, so an empty folder gets no description file
                 // on save.
                 if (sourceFile.LocalMultimediaGroups != null && sourceFile.LocalMultimediaGroups.Count > 0)
                 {
                     LocalFiles.Add(sourceFile);
+                }
+                // Each subfolder becomes its own entry with its own description file, after this folder's
+                // entry, so the merge writes its items into this folder's description too.
+                if (!sourceFile.LoadedFromConfiguration)
+                {
+                    GetMultimediaFiles(subDir);
                 }
             }
         }
