@@ -290,10 +290,10 @@ namespace Component.Dictionary
                     }
                     else if (e.Document is string && e.Type == Bible.Common.Actions.DocumentType.Phrase)
                     {
-                        // A Phrase request carries the entry as a plain string, which is
-                        // wrapped in a DictionaryDocument built from that string alone.
+                        // A Phrase request carries the entry as a plain string (a double-clicked word
+                        // comes with its trailing space), which is trimmed and wrapped in a DictionaryDocument.
                         CreateOrShowHideView(true);
-                        _dictionaryPanel.OpenDictionaryAndSetEntry(new DictionaryDocument((string)e.Document));
+                        _dictionaryPanel.OpenDictionaryAndSetEntry(new DictionaryDocument(((string)e.Document).Trim()));
                     }
                  }
             }
