@@ -52,8 +52,8 @@ namespace Bible.Common
 
 
         /// <summary>
-        /// Depth-first search through content controls and panels; only a panel's first child is
-        /// searched, so later children are never visited.
+        /// Depth-first search through content controls and panels; a panel's children are
+        /// searched in order until a match is found.
         /// </summary>
         static public FrameworkElement FindControlOfType<T>(FrameworkElement control)
         {
@@ -72,7 +72,11 @@ namespace Bible.Common
                 if (p != null)
                 {
                     foreach (var child in p.Children)
-                        return FindControlOfType<T>(child as FrameworkElement);
+                    {
+                        FrameworkElement found = FindControlOfType<T>(child as FrameworkElement);
+                        if (found != null)
+                            return found;
+                    }
                 }
             }
             return null;
