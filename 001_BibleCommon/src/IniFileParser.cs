@@ -58,7 +58,7 @@ namespace Bible.Common
                             var val = l.Substring(split + 1);
 
                             if (!string.IsNullOrEmpty(key))
-                                currentSection.Values.Add(key, val);
+                                currentSection.Values[key] = val;
                         }
                     }
                 }

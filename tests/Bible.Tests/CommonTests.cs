@@ -13,7 +13,7 @@ namespace Bible.Tests;
 public class CommonTests
 {
 	[Fact]
-	public void IniFileIsReadBySectionAndRejectsADuplicateKey()
+	public void IniFileIsReadBySectionAndKeepsTheLastOfADuplicateKey()
 	{
 		using var folder = new TempFolder();
 		var ini = folder.File( "book.ini" );
@@ -26,7 +26,7 @@ public class CommonTests
 		Assert.Null( parser.GetSectionKeysAndValues( "main" ) );
 
 		File.WriteAllText( ini, "[Main]\nTitle=a\nTitle=b\n" );
-		Assert.Throws<ArgumentException>( () => new IniFileParser( ini ) );
+		Assert.Equal( "b", new IniFileParser( ini ).GetSectionKeysAndValues( "Main" )["Title"] );
 	}
 
 	[Fact]
