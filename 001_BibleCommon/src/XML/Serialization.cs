@@ -30,7 +30,7 @@ namespace Bible.Common.XML
         static public T XmlDeserialize<T>(string filePath)
         {
             XmlSerializer reader = new XmlSerializer(typeof(T));
-            using (FileStream fs = new FileStream(filePath, FileMode.Open))
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 return (T)(reader.Deserialize(fs));
             }
@@ -56,7 +56,7 @@ namespace Bible.Common.XML
         {
             BinaryFormatter reader = new BinaryFormatter();
             reader.Binder = new RestrictedBinder(typeof(T));
-            using (FileStream fs = new FileStream(filePath, FileMode.Open))
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 return (T)(reader.Deserialize(fs));
             }
