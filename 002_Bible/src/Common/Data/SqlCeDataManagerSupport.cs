@@ -195,7 +195,7 @@ namespace Bible.Common.Data
 		{
 			if( version != null )
 			{
-				command.Parameters.AddWithValue( paramName, version.ToString(4) );
+				command.Parameters.AddWithValue( paramName, version.ToString() );
 				return;
 			}
 
