@@ -43,11 +43,11 @@ namespace Bible.Data.Common
 			}
 			return Result;
 		}
-		private string QuoteStr( string value, char QuoteChar )
+		private string QuoteStr( string value, char QuoteChar, char Delimiter )
 		{
-			// Only values holding a space or a quote get wrapped, and every inner quote is
-			// doubled, so a"b becomes "a""b".
-			if( value.Contains( " " ) || value.Contains( QuoteChar ) )
+			// Only values holding a space, a quote or the delimiter get wrapped, and every inner
+			// quote is doubled, so a"b becomes "a""b".
+			if( value.Contains( " " ) || value.Contains( QuoteChar ) || value.Contains( Delimiter ) )
 			{
 				string Result = QuoteChar.ToString();
 				for( int i = 0; i < value.Length; i++ )
@@ -62,10 +62,11 @@ namespace Bible.Data.Common
 		}
 
 		/// <summary>
-		/// Quote handling always uses the QuoteChar field; the QuteChar argument is not read.
+		/// Quote handling uses the QuteChar argument.
 		/// </summary>
 		public StringCollection ParseQuotedStrings( string toPerse, char QuteChar, char Delimiter, int line )
 		{
+			char QuoteChar = QuteChar;
 			StringCollection result = new StringCollection();
 			string currentString = "";
 			bool inDelimiter = false;
@@ -103,7 +104,7 @@ namespace Bible.Data.Common
 					{
 						//if it is the first character in the quoted text
 						//then set inDelimiter to true
-						if( toPerse[i] == QuoteChar && i != 0 && toPerse[i - 1] == Delimiter )
+						if( toPerse[i] == QuoteChar && ( i == 0 || toPerse[i - 1] == Delimiter ) )
 						{
 							inDelimiter = true;
 							currentString += toPerse[i];
@@ -174,7 +175,7 @@ namespace Bible.Data.Common
 
 			foreach( string s in textlines )
 			{
-				Result += QuoteStr( s, QuoteChar ) + Delimiter;
+				Result += QuoteStr( s, QuoteChar, Delimiter ) + Delimiter;
 			}
 			if( Result.Length > 0 )
 			{
@@ -187,8 +188,8 @@ namespace Bible.Data.Common
 
 		public static string[] ParseString( string searchString )
 		{
-			// The leading space lets a quote in the first word open a quoted phrase, since a quote
-			// only opens after a delimiter; "a \"b c\"" gives a and b c.
+			// A leading space is added; a quote opens a quoted phrase at the start or after a
+			// delimiter; "a \"b c\"" gives a and b c.
 			searchString = " " + searchString;
 			CsvOperation perseClass = new CsvOperation();
 			string[] result = perseClass.fromCSV( searchString, '\"', ' ' );
