@@ -13,8 +13,8 @@ namespace Bible.Module.Common
     internal class CsvOperation
     {
         /// <summary>
-        /// Note that ParseQuotedStrings reads this field, not its QuteChar argument, so a caller's
-        /// quote character never reaches the character tests there.
+        /// Default quote character; ParseQuotedStrings uses its QuteChar argument for the
+        /// character tests there.
         /// </summary>
         private char QuoteChar = '"';
         
@@ -54,12 +54,12 @@ namespace Bible.Module.Common
         }
 
         /// <summary>
-        /// Wraps the value in quotes only when it holds a space or a quote, doubling each inner
-        /// quote: a"b becomes "a""b". A value holding only the delimiter is returned unwrapped.
+        /// Wraps the value in quotes only when it holds a space, a quote or the delimiter, doubling
+        /// each inner quote: a"b becomes "a""b".
         /// </summary>
-        private string QuoteStr(string value, char QuoteChar)
+        private string QuoteStr(string value, char QuoteChar, char Delimiter)
         {
-            if (value.Contains(" ") || value.Contains(QuoteChar))
+            if (value.Contains(" ") || value.Contains(QuoteChar) || value.Contains(Delimiter))
             {
                 string tmp = QuoteChar.ToString();
                 for (int i = 0; i < value.Length; i++)
@@ -79,11 +79,12 @@ namespace Bible.Module.Common
         List<int> lineErrors = new List<int>();
 
         /// <summary>
-        /// Splits one line into fields. Empty fields between delimiters are dropped, but the last
+        /// Splits one line into fields. Empty fields between delimiters are kept, and the last
         /// field is always added, even when empty, so the result holds at least one item.
         /// </summary>
         public StringCollection ParseQuotedStrings(string toPerse, char QuteChar, char Delimiter, int line)
         {
+            char QuoteChar = QuteChar;
             StringCollection result = new StringCollection();
             string currentString = "";
             bool insideQuotedString = false;
@@ -98,18 +99,16 @@ namespace Bible.Module.Common
                         if (!insideQuotedString)
                         {
                             string stringToAdd = extractQuotedStr(currentString, QuoteChar);
-                            if (!String.IsNullOrEmpty(stringToAdd))
-                                result.Add(stringToAdd);
+                            result.Add(stringToAdd);
                             currentString = "";
                         }
                         else currentString += toPerse[i];
                     }
                     else
                     {
-                        // A quote opens a quoted field only right after a delimiter; a quote at
-                        // index 0 does not set the flag, so a delimiter inside a quoted first
-                        // field still splits it.
-                        if ((toPerse[i] == QuoteChar && i != 0) && (toPerse[i - 1] == Delimiter))
+                        // A quote opens a quoted field only at the start of the line or right
+                        // after a delimiter.
+                        if ((toPerse[i] == QuoteChar) && (i == 0 || toPerse[i - 1] == Delimiter))
                         {
                             insideQuotedString = true;
                             currentString += toPerse[i];
@@ -179,7 +178,7 @@ namespace Bible.Module.Common
         {
             string strLine = "";
             foreach (string textBlock in textlines)
-                strLine += QuoteStr(textBlock, QuoteChar) + Delimiter;
+                strLine += QuoteStr(textBlock, QuoteChar, Delimiter) + Delimiter;
             if (strLine.Length > 0)
                 strLine = strLine.Remove(strLine.Length - 1);
             return strLine;
