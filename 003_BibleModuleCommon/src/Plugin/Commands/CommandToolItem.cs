@@ -161,7 +161,13 @@ namespace Bible.Module.Common.Plugin.Commands
     private void control_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
       // Setting IsEnabled on the other controls raises their IsEnabledChanged again, but WPF only
-      // raises it on a real change, so the loop ends once all agree.
+      // raises it on a real change, so the loop ends once all agree. Changes that do not come from
+      // a local value (such as coercion by a disabled parent) are not copied.
+      if (!e.NewValue.Equals(((DependencyObject)sender).ReadLocalValue(UIElement.IsEnabledProperty)))
+      {
+        return;
+      }
+
       IsEnabled = (bool)e.NewValue;
     }
 
