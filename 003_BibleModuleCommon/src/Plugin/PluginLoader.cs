@@ -72,6 +72,11 @@ namespace Bible.Module.Common.Plugin
                 }
               }
 
+              if (type.IsAbstract)
+              {
+                continue;
+              }
+
               CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
 
               // Needs a public parameterless constructor; the type must also implement IPluginInfo
