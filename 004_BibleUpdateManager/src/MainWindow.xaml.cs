@@ -71,7 +71,7 @@ namespace Bible.UpdateManager {
 
                                             pr.StartInfo = psi;
                                             pr.Start();
-                                            pr.WaitForExit(15000);
+                                            pr.WaitForExit();
 
                                             // cleanup
                                             try { File.Delete(msi_file); }
