@@ -71,6 +71,14 @@ namespace Component.BibleBookNamesTools.DockPanel
                         {
                             // Put in to false to avoid triggering this again
                             _valuesChanged = false;
+                            BibleBook bibleBook = cmbBooks.SelectedItem as BibleBook;
+                            NameVersionList nameVersionList = _bookNameVersions.NameVersions.FirstOrDefault(bv => bv.BookNumber == bibleBook.Code.Book);
+                            if (nameVersionList == null)
+                            {
+                                nameVersionList = new NameVersionList(bibleBook.Code.Book.Value, "");
+                                _bookNameVersions.NameVersions.Add(nameVersionList);
+                            }
+                            nameVersionList.VersionListString = txtBookNameVersions.Text.Trim();
                             SaveCurrentChanges();
                         }
                             break;
