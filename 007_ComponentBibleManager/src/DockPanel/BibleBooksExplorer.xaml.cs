@@ -482,7 +482,7 @@ namespace Component.BibleManager.DockPanel
             }
 
             var cultureName = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
-            var bookGroups = _explorerConfiguration.BibleManagerGroups.Where(g => string.IsNullOrEmpty(g.LanguageFilter) || g.LanguageFilter.Equals(cultureName));
+            var bookGroups = _explorerConfiguration == null ? null : _explorerConfiguration.BibleManagerGroups.Where(g => string.IsNullOrEmpty(g.LanguageFilter) || g.LanguageFilter.Equals(cultureName));
 
             // The extra separator and the custom items go in at index 2, between the default items
             // and the editor section, and only when some group matches the language.
@@ -540,6 +540,11 @@ namespace Component.BibleManager.DockPanel
 
         private void EditBookLayout_Click(object sender, RoutedEventArgs e)
         {
+            if (_explorerConfiguration == null)
+            {
+                return;
+            }
+
             BookLayoutEditor blEditor = new BookLayoutEditor();
             blEditor.Owner = Window.GetWindow(this);
             // The editor works on the live group collection; the tree is rebuilt only when the
