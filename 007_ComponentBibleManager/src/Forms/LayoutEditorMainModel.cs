@@ -85,6 +85,8 @@ namespace Component.BibleManager.Forms
                     var singleB = dropInfo.Data as BibleNode;
                     if (singleB != null)
                     {
+                        if (singleB == p)
+                            return;
                         // The node is added to the new parent before it is removed from its old
                         // collection.
                         p.Children.Add(singleB);
@@ -95,6 +97,8 @@ namespace Component.BibleManager.Forms
                     // 여러 Node 인 경우
                     var com = dropInfo.Data as IEnumerable<BibleNode>;
                     // Data that is neither one node nor a node sequence leaves com null.
+                    if (com == null)
+                        return;
                     foreach (var pitem in com)
                     {
                         p.Children.Add(pitem);
@@ -134,12 +138,13 @@ namespace Component.BibleManager.Forms
                     // 여러 Node 인 경우
                     var com = dropInfo.Data as IEnumerable<BibleNode>;
                     // Items are sorted by VerseCode first. Each one is then inserted at the same
-                    // InsertIndex, pushing the ones placed before it further down.
+                    // InsertIndex, capped at the list's end, pushing the ones placed before it further down.
                     com = com.OrderBy(i => i.VerseCode);
                     foreach (var pitem in com)
                     {
                         ((ObservableCollection<BibleNode>)dropInfo.DragInfo.SourceCollection).Remove(pitem);
-                        ((ObservableCollection<BibleNode>)dropInfo.TargetCollection).Insert(dropInfo.InsertIndex, pitem);
+                        var targetList = (ObservableCollection<BibleNode>)dropInfo.TargetCollection;
+                        targetList.Insert(System.Math.Min(dropInfo.InsertIndex, targetList.Count), pitem);
                     }
                 }
             }
@@ -155,10 +160,13 @@ namespace Component.BibleManager.Forms
                 {
                     // A node arriving from another collection is inserted before it is removed
                     // from its source. The sort afterwards sets its final position.
-                    BibleBooksList.Insert(dropInfo.InsertIndex, singleB);
+                    foreach (var pitem in singleB != null ? new[] { singleB } : (dropInfo.Data as IEnumerable<BibleNode>).ToArray())
+                    {
+                        BibleBooksList.Insert(dropInfo.InsertIndex, pitem);
 
-                    // Remove items from the source collection.
-                    ((ObservableCollection<BibleNode>)dropInfo.DragInfo.SourceCollection).Remove(singleB);
+                        // Remove items from the source collection.
+                        ((ObservableCollection<BibleNode>)dropInfo.DragInfo.SourceCollection).Remove(pitem);
+                    }
                 }
                 else
                 {
