@@ -480,7 +480,7 @@ namespace Component.BibleManager
             try
             {
                 var serializer = new XmlSerializer(typeof(Configuration));
-                reader = new FileStream(filename, FileMode.Open);
+                reader = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 BibleManagerConfiguration = (Configuration)serializer.Deserialize(reader);
                 CheckSelectedBiblesFromConfiguration(); 
             }
