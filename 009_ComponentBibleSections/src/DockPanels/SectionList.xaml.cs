@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Threading;
@@ -196,7 +197,9 @@ namespace Component.BibleSections.DockPanels
 				{
 					if (ShowBibleVerse != null && BibleBooks.Count > 0)
 					{
-						ShowBibleVerse(this, new ShowBibleVerseEventArgs(BibleBooks[0], verseText, CurrentBible, null));
+						// The section's own book, found by its number rather than by its place in the list.
+						BibleBook book = BibleBooks.FirstOrDefault(b => b.Code != null && b.Code.Book == verseText.Location.Book);
+						ShowBibleVerse(this, new ShowBibleVerseEventArgs(book, verseText, CurrentBible, null));
 
 					}
 				}
