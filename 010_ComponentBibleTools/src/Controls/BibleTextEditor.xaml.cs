@@ -21,6 +21,11 @@ namespace Component.BibleTools.Controls
         /// </summary>
         private Collection<VerseNumber> _deletedVerses = new Collection<VerseNumber>();
         private bool _documentChanged = false;
+        /// <summary>
+        /// Translation whose chapter is shown; edits are saved into it even while the selection
+        /// is changing.
+        /// </summary>
+        private BibleInfo _editedBible;
 
         public BibleTextEditor()
         {
@@ -37,6 +42,7 @@ namespace Component.BibleTools.Controls
             // The prompt comes before the book, chapter and verse lists are cleared below.
             AskToSaveChanges();
             this._deletedVerses.Clear();
+            _editedBible = cmbTranslations.SelectedItem as BibleInfo;
 
             cmbChapter.IsEnabled = false;
             cmbBook.IsEnabled = false;
@@ -298,8 +304,8 @@ namespace Component.BibleTools.Controls
         /// reported through the messenger rather than thrown.
         /// </summary>
         private void SaveValue() {
-            if (cmbBook.SelectedItem != null && cmbChapter.SelectedItem != null && cmbTranslations.SelectedItem != null) {
-                BibleInfo bible = cmbTranslations.SelectedItem as BibleInfo;
+            if (cmbBook.SelectedItem != null && cmbChapter.SelectedItem != null && _editedBible != null) {
+                BibleInfo bible = _editedBible;
                 if (bible != null) {
                     try {
                         // Deletes run before updates, so deleting verse 5 and adding a new verse 5
