@@ -50,8 +50,7 @@ namespace Component.BibleView.Controls
         #endregion
 
         /// <summary>
-        /// The saved configuration; after SaveConfiguration it refers to the same object as the
-        /// working copy.
+        /// The saved configuration; after SaveConfiguration it holds a copy of the working copy.
         /// </summary>
         private DisplayConfiguration _displayConfiguration;
         public DisplayConfiguration DisplayConfiguration
@@ -111,9 +110,9 @@ namespace Component.BibleView.Controls
 
         private void SaveConfiguration()
         {
-            // Shares the working object rather than copying it, so later font changes also change
-            // the saved configuration.
-            _displayConfiguration = _tempDisplayConfiguration;
+            // Copies the working object, so later font changes do not change the saved
+            // configuration.
+            _displayConfiguration = _tempDisplayConfiguration.DeepCopy();
 
             // Listeners get the configuration itself, not a copy.
             if (DisplayConfigurationChanged != null)
