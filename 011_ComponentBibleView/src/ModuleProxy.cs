@@ -593,8 +593,14 @@ namespace Component.BibleView
           return;
         }
 
-        // Book numbers start at 1, so book N is read from position N-1 of BibleBooks.
-        BibleBook currBook = leadingTranslation.BibleBooks[book - 1];
+        // The current book is looked up by its book code, since the translation may lack some
+        // book numbers.
+        BibleBook currBook = leadingTranslation.BibleBooks.FirstOrDefault(b => b.Code.Book == book);
+        if (currBook == null)
+        {
+          return;
+        }
+
         // Within a book, next is simply chapter + 1. For example, chapter 3 of a 50-chapter book
         // gives chapter 4.
         if (currBook.ChapterCount > chapter)
