@@ -374,6 +374,7 @@ namespace Component.BibleView.ColumnView
 											if (IsInSameParagraph)
 											{
 												currentRichTextBox.Document.Blocks.Add(currentParagraph);
+												currentParagraph = null;
 												Paragraph middle = CreateMidTileParagraph(versePart, bibleInfo.AlternativeFontName);
 												currentRichTextBox.Document.Blocks.Add(middle);
 
