@@ -320,7 +320,7 @@ namespace Component.BibleView.InterlinearView
 								tableCellNumber.Blocks.Add(paragraphNumber);
 								tableRow.Cells.Add(tableCellNumber);
 
-								if (currentChapter.Verses.Count > iVerse)
+								if (currentChapter.Verses != null && currentChapter.Verses.Count > iVerse)
 								{
 									// The VerseText tags are read by scrolling, the context menu
 									// and the Strong's link pass, so every run that shows verse
@@ -339,7 +339,7 @@ namespace Component.BibleView.InterlinearView
 
 							string currentBibleLanguageFont = currentChapter.BibleBook.Bible.AlternativeFontName;
 
-							if (currentChapter.Verses.Count > iVerse)
+							if (currentChapter.Verses != null && currentChapter.Verses.Count > iVerse)
 							{
 								Paragraph paragraphContent = new Paragraph();
 								Run runContent = PrepareRun(currentChapter.BibleBook.Bible.Code, DisplayConfiguration.TranslationFont, currentBook.Bible.AlternativeFontName);
