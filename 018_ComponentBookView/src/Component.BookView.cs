@@ -198,7 +198,7 @@ namespace Component.BookView {
         public override void WindowClosing(System.Windows.Controls.Control window) {
             // The cast assumes every window closed through this proxy is a ViewContainer; any
             // other control throws here.
-            _viewDocument.RemoveViewContainer((Component.BookView.Controls.ViewContainer)window);
+            ((Component.BookView.Controls.ViewContainer)window).ParentViewDocument.RemoveViewContainer((Component.BookView.Controls.ViewContainer)window);
             foreach (Bible.Module.Common.Plugin.IPluginInfo viewPlugin in _viewPlugins) {
                 // Unchecks the toolbar button of the closed container's view type, but only where
                 // the button has been materialised as a control.
@@ -256,10 +256,10 @@ namespace Component.BookView {
                     // checked.
                     if (((Component.BookView.ViewPlugin.BookViewBase)viewPlugin).ActivatingButton.HasControls) {
                         ((Component.BookView.ViewPlugin.BookViewBase)viewPlugin).ActivatingButton.IsChecked = false;
-                        // The cast throws if a visible control that is not a ViewContainer reaches
-                        // this loop, even though viewContainer above was obtained with a safe
-                        // cast.
-                        if (((Component.BookView.ViewPlugin.BookViewBase)viewPlugin).GetType() == ((Component.BookView.Controls.ViewContainer)control).CurrentView.GetType()) {
+                        // A visible control that is not a ViewContainer leaves every button
+                        // cleared.
+                        if ((viewContainer != null) 
+                                    && (((Component.BookView.ViewPlugin.BookViewBase)viewPlugin).GetType() == viewContainer.CurrentView.GetType())) {
                             ((Component.BookView.ViewPlugin.BookViewBase)viewPlugin).ActivatingButton.IsChecked = isVisible;
                             if ((viewContainer != null)) {
                                 if (isVisible) {
@@ -664,11 +664,10 @@ namespace Component.BookView.Objects {
         
         internal void RemoveViewContainer(ViewContainer contaier) {
             this.ViewContainers.Remove(contaier);
-            // When the last container is removed, the current one is cleared so the next open
-            // creates a new container; otherwise _currentContainer may still point at the removed
-            // one.
-            if ((this.ViewContainers.Count == 0)) {
-                _currentContainer = null;
+            // When the current container is removed, another remaining one becomes current; after
+            // the last one it is cleared so the next open creates a new container.
+            if ((_currentContainer == contaier)) {
+                _currentContainer = (this.ViewContainers.Count > 0) ? this.ViewContainers[this.ViewContainers.Count - 1] : null;
             }
         }
         
