@@ -126,10 +126,11 @@ namespace Component.BookView.Configuration
                 foreach (System.Reflection.FieldInfo field in fields)
                 {
                     object fieldValue = field.GetValue(obj);
-                    // Null fields are skipped; the new instance keeps whatever its constructor set
-                    // there.
+                    // Null fields are copied as null, replacing whatever the new instance's
+                    // constructor set there.
                     if (fieldValue == null)
                     {
+                        field.SetValue(toret, null);
                         continue;
                     }
                     object clonedFieldValue = circular.ContainsKey(fieldValue) ? circular[fieldValue] : Process(fieldValue, circular);
