@@ -122,9 +122,9 @@ namespace Component.BookView.Controls
 
         private void SaveConfiguration()
         {
-            // From here both fields hold the same object, so later font edits change the saved
-            // configuration directly until it is replaced.
-            _displayConfiguration = _tempDisplayConfiguration;
+            // The saved configuration is a separate copy, so later font edits stay in the working
+            // copy until saved again.
+            _displayConfiguration = _tempDisplayConfiguration.DeepCopy();
 
             if (DisplayConfigurationChanged != null)
             {
