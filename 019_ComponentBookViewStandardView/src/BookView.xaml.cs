@@ -199,6 +199,7 @@ namespace Component.BookView.StandardView
         }
 
         private Thread _newThread = null;
+        private readonly object _workerLock = new object();
         private readonly ManualResetEvent _textFormattingSync = new ManualResetEvent(true);
         private readonly ManualResetEvent _textQuoteFormattingSync = new ManualResetEvent(true);
 
@@ -220,11 +221,14 @@ namespace Component.BookView.StandardView
 
             _requestQueue.Enqueue(viewDisplayArgs);
 
-            if (_newThread == null || _newThread.IsAlive == false)
+            lock (_workerLock)
             {
-                ThreadStart ts = new ThreadStart(ProcessTask);
-                _newThread = new Thread(ts);
-                _newThread.Start();
+                if (_newThread == null || _newThread.IsAlive == false)
+                {
+                    ThreadStart ts = new ThreadStart(ProcessTask);
+                    _newThread = new Thread(ts);
+                    _newThread.Start();
+                }
             }
         }
 
@@ -404,7 +408,7 @@ namespace Component.BookView.StandardView
                                                                                  // Background priority, after the new document has been
                                                                                  // laid out: before that GetCharacterRect gives an
                                                                                  // empty rect and the view would go to the end.
-                                                                                 if (_viewDisplayArgs.TheBookLocation.ParagraphNumber != null)
+                                                                                 if (_viewDisplayArgs.TheBookLocation != null && _viewDisplayArgs.TheBookLocation.ParagraphNumber != null)
                                                                                  {
                                                                                      BookLocation scrollLocation = _viewDisplayArgs.TheBookLocation;
                                                                                      this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => ScrollToverse(scrollLocation)));
@@ -414,6 +418,16 @@ namespace Component.BookView.StandardView
                                                                              }
                                                                          }
                                                                      }));
+
+            lock (_workerLock)
+            {
+                _newThread = null;
+                if (_requestQueue.Count > 0)
+                {
+                    _newThread = new Thread(new ThreadStart(ProcessTask));
+                    _newThread.Start();
+                }
+            }
         }
 
         /// <summary>
@@ -527,7 +541,7 @@ namespace Component.BookView.StandardView
                                                            case BookTextType.ParagraphTitleLevel1:
                                                            case BookTextType.ParagraphTitleLevel2:
                                                                //Apply background colour
-                                                               if (DisplayConfiguration.QuoteFont.BacgroundColour != null)
+                                                               if (DisplayConfiguration.QuoteFont != null && DisplayConfiguration.QuoteFont.BacgroundColour != null)
                                                                {
                                                                    foundRange.ApplyPropertyValue(TextElement.BackgroundProperty, new SolidColorBrush(DisplayConfiguration.QuoteFont.BacgroundColour.Value));
                                                                }
@@ -537,11 +551,11 @@ namespace Component.BookView.StandardView
 
                                                            case BookTextType.InfoText:
                                                                //Apply background colour and boldness
-                                                               if (DisplayConfiguration.QuoteFont.BacgroundColour != null)
+                                                               if (DisplayConfiguration.QuoteFont != null && DisplayConfiguration.QuoteFont.BacgroundColour != null)
                                                                {
                                                                    foundRange.ApplyPropertyValue(TextElement.BackgroundProperty, new SolidColorBrush(DisplayConfiguration.QuoteFont.BacgroundColour.Value));
                                                                }
-                                                               if (DisplayConfiguration.QuoteFont.FontWeightValue != null)
+                                                               if (DisplayConfiguration.QuoteFont != null && DisplayConfiguration.QuoteFont.FontWeightValue != null)
                                                                {
                                                                    foundRange.ApplyPropertyValue(TextElement.FontWeightProperty, DisplayConfiguration.QuoteFont.FontWeightValue);
                                                                }
@@ -812,14 +826,15 @@ namespace Component.BookView.StandardView
         }
 
         /// <summary>
-        /// The suggested file name is the readable location plus ".rtf", for both Save and SaveAs.
+        /// The suggested file name is the readable location plus ".rtf", for both Save and SaveAs,
+        /// or the control's file name before any text is shown.
         /// </summary>
         private ExecuteCommandResponse SaveCallbackFunction()
         {
             return new ExecuteCommandResponse(true,
                                                this._rtfBookView,
                                                ContentType.RtfControl,
-                                               this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) + ".rtf");
+                                               this._viewDisplayArguments == null ? this._rtfBookView.FileName : this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) + ".rtf");
         }
 
         private ExecuteCommandResponse PrintCallbackFunction()
@@ -827,7 +842,7 @@ namespace Component.BookView.StandardView
             return new ExecuteCommandResponse(true,
                                               this._rtfBookView,
                                               ContentType.RtfControl,
-                                              String.IsNullOrEmpty(this._rtfBookView.FileName) ? this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) : this._rtfBookView.FileName);
+                                              String.IsNullOrEmpty(this._rtfBookView.FileName) && this._viewDisplayArguments != null ? this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false) : this._rtfBookView.FileName);
         }
 
         /// <summary>
