@@ -143,6 +143,7 @@ namespace Component.CommentaryTools.DockPanel
                         // commentary.
                         _modifiedComments.Clear();
                         _commentsToDelete.Clear();
+                        _commentaryInfoChanged = false;
                         break;
                 }
             }
@@ -192,6 +193,7 @@ namespace Component.CommentaryTools.DockPanel
                     // The flag is cleared here too, so later selection changes are handled
                     // normally.
                     _isChangingCommentary = false;
+                    _commentaryInfoChanged = false;
                 }
             }
         }
@@ -204,9 +206,11 @@ namespace Component.CommentaryTools.DockPanel
                 CommentaryInfo currentCommentary = cmbCommentaries.SelectedItem as CommentaryInfo;
                 SaveCurrentChanges(currentCommentary);
             }
-            // Close raises Closing; the lists were emptied above, so no second prompt appears for
-            // what was just saved.
+            // Close raises Closing; the flag stops it from taking the shown comments again, so no
+            // second prompt appears for what was just saved.
+            _isChangingCommentary = true;
             Close();
+            _isChangingCommentary = false;
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
