@@ -97,6 +97,11 @@ namespace Component.DictionaryTools.DockPanel
 
 		private void cmbDictionaries_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
+			if (_isChangingDictionary)
+			{
+				return;
+			}
+
 			// Runs only when a previous dictionary was deselected; the first selection loads
 			// without a prompt.
 			if (e.RemovedItems != null && e.RemovedItems.Count > 0)
@@ -120,9 +125,12 @@ namespace Component.DictionaryTools.DockPanel
 					case MessageBoxResult.None:
 					case MessageBoxResult.Cancel:
 					default:
-						// Marking the event handled does not restore the old selection; it only
-						// skips reloading the entries.
+						// The previous dictionary is selected again and the entries are not
+						// reloaded.
 						e.Handled = true;
+						_isChangingDictionary = true;
+						this.cmbDictionaries.SelectedItem = e.RemovedItems[0];
+						_isChangingDictionary = false;
 						return;
 				}
 			}
