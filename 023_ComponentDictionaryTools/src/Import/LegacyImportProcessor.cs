@@ -61,9 +61,11 @@ namespace Component.DictionaryTools.Import
 				// leaves a dictionary with no entries.
 				dictInfo.SaveDictionaryInfo();
 
-				// ImportStep is raised without a null check. With no subscriber this throws, and
-				// the error is reported through ImportFinished.
-				ImportStep(this, new ImportStepEventArgs(string.Format("{0}\r\n{1}\r\n{2}\r\n", title, code, language), 0, false));
+				// ImportStep is raised only when it has a subscriber.
+				if (ImportStep != null)
+				{
+					ImportStep(this, new ImportStepEventArgs(string.Format("{0}\r\n{1}\r\n{2}\r\n", title, code, language), 0, false));
+				}
 
 				string[] indexFileItems = indexFileContent.Split(new char[] { ';', '§' });
 				Collection<DictionaryItem> entries = new Collection<DictionaryItem>();
@@ -87,7 +89,10 @@ namespace Component.DictionaryTools.Import
 					{
 						// Progress is reported every tenth item. With 400 items, i = 200 reports
 						// 50 percent.
-						ImportStep(this, new ImportStepEventArgs(null, (((double)i) / indexLength) * 100, false));
+						if (ImportStep != null)
+						{
+							ImportStep(this, new ImportStepEventArgs(null, (((double)i) / indexLength) * 100, false));
+						}
 					}
 				}
 
