@@ -193,7 +193,7 @@ namespace Component.ImageViewer
                     if ((plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).ActivatingButton.HasControls)
                     {
                         (plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).ActivatingButton.IsChecked = false;
-                        if ((plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).GetType() == (control as ViewContainer).CurrentView.GetType())
+                        if (container != null && (plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).GetType() == container.CurrentView.GetType())
                         {
                             (plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).ActivatingButton.IsChecked = isVisible;
                             if (container != null)
