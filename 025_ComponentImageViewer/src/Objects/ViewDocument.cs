@@ -89,6 +89,8 @@ namespace Component.ImageViewer.Objects
             // panel on the next show.
             if (ViewContainers.Count == 0)
                 _currentContainer = null;
+            else if (_currentContainer == contaier)
+                _currentContainer = ViewContainers[ViewContainers.Count - 1];
         }
 
         internal void SetActiveViewContainer(ViewContainer contaier)
