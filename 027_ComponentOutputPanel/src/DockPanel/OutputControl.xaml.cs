@@ -24,6 +24,16 @@ namespace Component.OutputPanel.DockPanel
         private Collection<MessageStorage> _tmpMessageStorage;
 
         /// <summary>
+        /// Arrival time of each entry in <see cref="_tmpMessageStorage"/>, in the same order.
+        /// </summary>
+        private Collection<DateTime> _tmpMessageTimes;
+
+        /// <summary>
+        /// Arrival time to reuse while a stored message is shown again.
+        /// </summary>
+        private DateTime? _replayTime;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="OutputControl"/> class.
         /// </summary>
         public OutputControl()
@@ -31,6 +41,7 @@ namespace Component.OutputPanel.DockPanel
             InitializeComponent();
 
             this._tmpMessageStorage = new Collection<MessageStorage>();
+            this._tmpMessageTimes = new Collection<DateTime>();
         }
 
         /// <summary>
@@ -40,6 +51,7 @@ namespace Component.OutputPanel.DockPanel
         private void _btnClear_Click(object sender, RoutedEventArgs e)
         {
             _tmpMessageStorage.Clear();
+            _tmpMessageTimes.Clear();
             _txtOutputPanel.Document.Blocks.Clear();
         }
 
@@ -90,11 +102,13 @@ namespace Component.OutputPanel.DockPanel
             // is stored before any filter check, so one hidden by a filter is still kept.
             if (ima != null && !String.IsNullOrEmpty(ima.Message))
             {
+                DateTime arrivalTime = _replayTime ?? DateTime.Now;
                 _tmpMessageStorage.Add(new MessageStorage(sender, ima));
+                _tmpMessageTimes.Add(arrivalTime);
 
                 // The paragraph is built later, at Background priority on the control's
-                // dispatcher. The filter states and the timestamp are read when that runs, not
-                // when the message arrived.
+                // dispatcher. The filter states are read when that runs, not when the message
+                // arrived; the timestamp is the arrival time.
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action(
                     delegate
                     {
@@ -126,7 +140,7 @@ namespace Component.OutputPanel.DockPanel
                                 if (_btnErrors.IsChecked.Value)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",
-                                            DateTime.Now.ToString(format), Properties.Resources.ErrorText, senderName + ima.Message.Trim())));
+                                            arrivalTime.ToString(format), Properties.Resources.ErrorText, senderName + ima.Message.Trim())));
                                     Para.ToolTip = Properties.Resources.ErrorText;
                                     Para.Foreground = Brushes.Red;
                                     Para.Margin = new Thickness(0, 2, 2, 2);
@@ -140,7 +154,7 @@ namespace Component.OutputPanel.DockPanel
                                 if (_btnInfo.IsChecked == true)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",
-                                        DateTime.Now.ToString(format), Properties.Resources.InfoItext, senderName + ima.Message.Trim())));
+                                        arrivalTime.ToString(format), Properties.Resources.InfoItext, senderName + ima.Message.Trim())));
                                     Para.ToolTip = Properties.Resources.InfoItext;
                                     Para.Foreground = Brushes.Black;
                                     Para.Margin = new Thickness(0, 2, 2, 2);
@@ -154,7 +168,7 @@ namespace Component.OutputPanel.DockPanel
                                 if (_btnWarnings.IsChecked.Value)
                                 {
                                     Para = new Paragraph(new Run(String.Format("{0}\t{1}:\t{2} ",
-                                            DateTime.Now.ToString(format), Properties.Resources.WarningText, senderName + ima.Message.Trim())));
+                                            arrivalTime.ToString(format), Properties.Resources.WarningText, senderName + ima.Message.Trim())));
                                     Para.ToolTip = Properties.Resources.WarningText;
                                     Para.Foreground = Brushes.Blue;
                                     Para.Margin = new Thickness(0, 2, 2, 2);
@@ -168,7 +182,7 @@ namespace Component.OutputPanel.DockPanel
                             // label and its text is not trimmed.
                             default:
                                 Para = new Paragraph(new Run(String.Format("{0}\t{1}",
-                                            DateTime.Now.ToString(format), senderName + ima.Message)));
+                                            arrivalTime.ToString(format), senderName + ima.Message)));
                                 Para.ToolTip = Properties.Resources.InfoItext;
                                 Para.Foreground = Brushes.Black;
                                 Para.Margin = new Thickness(0, 2, 2, 2);
@@ -198,12 +212,16 @@ namespace Component.OutputPanel.DockPanel
             // keeps each message stored only once.
             List<MessageStorage> messages = new List<MessageStorage>(_tmpMessageStorage);
             _tmpMessageStorage.Clear();
+            List<DateTime> times = new List<DateTime>(_tmpMessageTimes);
+            _tmpMessageTimes.Clear();
 
             int msgCnt = messages.Count;
             for (int i = 0; i < msgCnt; i++)
             {
+                _replayTime = times[i];
                 DisplayMessage(messages[i].Sender, messages[i].InfoMessage);
             }
+            _replayTime = null;
         }
     }
 }
