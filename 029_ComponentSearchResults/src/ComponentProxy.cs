@@ -206,7 +206,7 @@ namespace Component.SearchResults
 		public void Closing()
 		{
             Configuration config = new Configuration();
-            if (SettingsBucket.DataBucket.ContainsKey("SearchResultPanelCount") && _searchResultPanel != null)
+            if (SettingsBucket.DataBucket.ContainsKey("SearchResultPanelCount"))
             {
                 config.PanelCount = (int)SettingsBucket.DataBucket["SearchResultPanelCount"];
             }
