@@ -413,10 +413,10 @@ namespace Component.TextEditor
                         BookLocation resourceLocation = _documentToBeEdited.Document as BookLocation;
                         if (resourceLocation == null)
                         {
-                            // The 'as' cast gives null when Document is neither type, and reading
-                            // ResourceLocation on that null throws.
+                            // The 'as' cast gives null when Document is neither type, and then
+                            // the location stays null.
                             IBookLocalizable bookLocalizable = _documentToBeEdited.Document as IBookLocalizable;
-                            resourceLocation = bookLocalizable.ResourceLocation;
+                            resourceLocation = (bookLocalizable != null) ? bookLocalizable.ResourceLocation : null;
                         }
                         if (resourceLocation != null)
                         {
@@ -571,8 +571,8 @@ namespace Component.TextEditor
 
 
         /// <summary>
-        /// With no editor every command is disabled, New included, so New can only be reached while
-        /// some editor exists.
+        /// With no editor every command except New is disabled, so New can always create an
+        /// editor.
         /// </summary>
         private bool QueryEnableCommmand(CommandType type)
         {
@@ -593,7 +593,7 @@ namespace Component.TextEditor
                         return false;
                 }
             }
-            return false;
+            return (type == CommandType.NewDocument);
         }
 
         #endregion
