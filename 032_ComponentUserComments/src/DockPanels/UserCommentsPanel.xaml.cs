@@ -72,8 +72,10 @@ namespace Component.UserComments.DockPanels
                 }
                 else
                 {
-                    // The current text is not saved here, and DocumentToShowCommentFor keeps its
-                    // old value.
+                    // The current text is saved here, and DocumentToShowCommentFor is cleared so
+                    // the next document always reloads.
+                    SaveCurrentComment();
+                    DocumentToShowCommentFor = null;
                     txtCommentLocation.Text = "";
                     DisableCommentWindow();
                 }
