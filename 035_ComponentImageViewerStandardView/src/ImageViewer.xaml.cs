@@ -279,7 +279,7 @@ namespace Component.ImageViewer.StandardView
             {
                 // The start point and the scroll offsets are stored together so that each move is
                 // computed from the press, not from the previous move.
-                mouseDragStartPoint = e.GetPosition(this.ImageViewerPanel);
+                mouseDragStartPoint = e.GetPosition(this.myScrollViewer);
                 
                 this.scrollStartOffset.X    = this.myScrollViewer.HorizontalOffset;
                 this.scrollStartOffset.Y    = this.myScrollViewer.VerticalOffset;
@@ -312,7 +312,7 @@ namespace Component.ImageViewer.StandardView
             if (this.ImageViewerPanel.IsMouseCaptured)
             {
                 // Calculate the current position of the mouse.
-                Point currentPosition = e.GetPosition(this.ImageViewerPanel);
+                Point currentPosition = e.GetPosition(this.myScrollViewer);
                 // Both branches equal start minus current. For example, dragging right from X 100
                 // to 130 gives -30, so the offset drops by 30 and the picture follows the pointer.
                 Point delta = new Point((currentPosition.X > this.mouseDragStartPoint.X) ? -(currentPosition.X - this.mouseDragStartPoint.X) : (this.mouseDragStartPoint.X - currentPosition.X),
