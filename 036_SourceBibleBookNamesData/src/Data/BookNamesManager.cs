@@ -62,17 +62,18 @@ namespace Source.BibleBookNamesData.Data
             return nameVersions;
         }
 
-        internal static BookNameVersions ReadBookNames(int bookId)
+        internal static Collection<NameVersionList> ReadBookNames(int bookId)
         {
             string connectionString = SqlCeDataManagerSupport.CreateConnectionString(_sourceLocation);
-            var nameVersions = new BookNameVersions();
+            var nameVersions = new Collection<NameVersionList>();
 
-            string query = "SELECT BookId, Names FROM BookNames ORDER BY BookId ASC";
+            string query = "SELECT BookId, Names FROM BookNames WHERE BookId = @BookId ORDER BY BookId ASC";
             try
             {
                 using (var connection = new SqlCeConnection(connectionString))
                 {
                     var command = new SqlCeCommand(query, connection);
+                    SqlCeDataManagerSupport.AddSqlParameter(command, "@BookId", bookId);
                     connection.Open();
 
                     using (SqlCeDataReader reader = command.ExecuteReader())
@@ -81,7 +82,7 @@ namespace Source.BibleBookNamesData.Data
                         {
                             var name = new NameVersionList(SqlCeDataManagerSupport.GetInt32(reader, "BookId"),
                                                           SqlCeDataManagerSupport.GetString(reader, "Names"));
-                            nameVersions.NameVersions.Add(name);
+                            nameVersions.Add(name);
                         }
                     }
                     connection.Close();
