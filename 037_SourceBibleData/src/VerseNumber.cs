@@ -369,7 +369,10 @@ namespace Source.BibleData
             // The hash is the code read as a number, so numbers with equal book, chapter and verse
             // get equal hashes. For example, "001002003" hashes to 1002003, and the largest
             // nine-digit code, 999999999, still fits in an Int32.
-            return Int32.Parse(this.ToString());
+            String code = this.ToString();
+            if (code.Length == 0)
+                return 0;
+            return Int32.Parse(code);
         }
 
         /// <summary>
@@ -560,11 +563,8 @@ namespace Source.BibleData
             VerseNumber v = obj as VerseNumber;
             if ((object)v == null)
                 return false;
-            if (base.Equals(obj))
-            {
-                if (this.Book == v.Book && this.Chapter == v.Chapter && this.Verse == v.Verse)
-                    return true;
-            }
+            if (this.Book == v.Book && this.Chapter == v.Chapter && this.Verse == v.Verse)
+                return true;
             return false;
         }
 
@@ -573,11 +573,10 @@ namespace Source.BibleData
         /// </summary>
         public bool Equals(VerseNumber p)
         {
-            if (base.Equals(p))
-            {
-                if (this.Book == p.Book && this.Chapter == p.Chapter && this.Verse == p.Verse)
-                    return true;
-            }
+            if ((object)p == null)
+                return false;
+            if (this.Book == p.Book && this.Chapter == p.Chapter && this.Verse == p.Verse)
+                return true;
             return false;
         
         }
