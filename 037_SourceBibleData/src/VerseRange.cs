@@ -81,9 +81,9 @@ namespace Source.BibleData
 
         public override string ToString()
         {
-            var res = VerseFrom.ToString();
+            var res = VerseFrom != null ? VerseFrom.ToString() : "";
             // A single verse prints as "from" only; a real range as "from-to".
-            if (VerseFrom != VerseTo)
+            if (VerseFrom != VerseTo && VerseTo != null)
             {
                 res += "-" + VerseTo.ToString();
             }
@@ -120,10 +120,10 @@ namespace Source.BibleData
 
         public string ToString(Collection<BibleBook> books, bool shortName, string chapterVerseSeparator)
         {
-            // A single reference is formatted by VerseNumber itself.
-            if (VerseFrom == VerseTo)
+            // A single reference, or a range with no end, is formatted by VerseNumber itself.
+            if (VerseFrom == VerseTo || VerseTo == null)
             {
-                return VerseFrom.ToString(books, shortName, chapterVerseSeparator);
+                return VerseFrom != null ? VerseFrom.ToString(books, shortName, chapterVerseSeparator) : "";
             }
             var result = string.Empty;
 
@@ -150,7 +150,8 @@ namespace Source.BibleData
                 }
 
                 // The end part drops whatever matches the start: the same book is left out, the
-                // same chapter is left out, and the same verse is left out.
+                // same chapter in the same book is left out, and the same verse in the same
+                // chapter is left out.
                 result += " - ";
                 if (books != null && books.Count >= VerseTo.Book && VerseTo.Book != null)
                 {
@@ -168,15 +169,20 @@ namespace Source.BibleData
 
                     if (VerseTo.Chapter != null)
                     {
-                        if (VerseFrom.Chapter != VerseTo.Chapter)
+                        var newChapter = VerseFrom.Book != VerseTo.Book || VerseFrom.Chapter != VerseTo.Chapter;
+                        if (newChapter)
                         {
-                            // The separator follows the chapter only when the chapter changes;
-                            // with the same chapter only the end verse is added.
-                            result += " " + VerseTo.Chapter.ToString() + chapterVerseSeparator;
+                            // The chapter is added when the book or chapter changes, followed by
+                            // the separator when an end verse exists; otherwise only the end verse.
+                            result += " " + VerseTo.Chapter.ToString();
+                            if (VerseTo.Verse != null)
+                            {
+                                result += chapterVerseSeparator;
+                            }
                         }
                         if (VerseTo.Verse != null)
                         {
-                            if (VerseFrom.Verse != VerseTo.Verse)
+                            if (newChapter || VerseFrom.Verse != VerseTo.Verse)
                             {
                                 result += VerseTo.Verse.ToString();
                             }
