@@ -306,7 +306,7 @@ namespace Source.BookData
             if (target == null)
                 return false;
             
-            if(base.Equals(obj))
+            if(!ReferenceEquals(target, null))
             {
                 if (BookCode == target.BookCode)
                 {
@@ -330,7 +330,7 @@ namespace Source.BookData
 
         public bool Equals(BookLocation location)
         {
-            if (base.Equals(location))
+            if (!ReferenceEquals(location, null))
             {
                 if (BookCode == location.BookCode)
                 {
@@ -350,6 +350,11 @@ namespace Source.BookData
             }
 
             return false;
+        }
+
+        public override int GetHashCode()
+        {
+            return (BookCode == null ? 0 : BookCode.GetHashCode()) ^ ChapterNumber.GetHashCode() ^ (ParagraphNumber.GetHashCode() << 16);
         }
     }
 }
