@@ -208,7 +208,7 @@ namespace Dictionary.Data.Resource
 			Collection<SqlCeParameter> parameters = new Collection<SqlCeParameter>();
 			// The parameter size comes from entry.Length, so a null entry throws before the
 			// database is opened. Deleting an entry that does not exist changes no rows.
-			parameters.Add(new SqlCeParameter("@1", SqlDbType.NText, entry.Length) { Value = entry });
+			parameters.Add(new SqlCeParameter("@1", SqlDbType.NVarChar, entry.Length) { Value = entry });
 			SqlCeDataManagerSupport.RunNonQuerySQL(connectionString, removeEntrySql, parameters);
 		}
 
