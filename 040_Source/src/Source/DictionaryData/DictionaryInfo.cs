@@ -234,6 +234,8 @@ namespace Source.DictionaryData
 		{
 			if (!String.IsNullOrEmpty(name))
 			{
+				if (_availableDictionariesCache == null)
+					_availableDictionariesCache = new Collection<DictionaryInfo>();
 				// A rooted path is deleted directly. The event fires even when the path was not in
 				// the cache, and then passes a null resource.
 				if (Path.IsPathRooted(name))
