@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Bible.Common;
@@ -166,8 +167,8 @@ namespace Component.BibleSearch.Controls
                         ResultLocation = vv.Location,
                         LocationDescription = vv.Location.ToString(true),
                         ShortTextInfo = vv.Text,
-                        GroupName = parameters.TheBible.BibleBooks[
-                                            vv.Location.Book.Value - 1].FullName,
+                        GroupName = parameters.TheBible.BibleBooks.Where(b => b.Code != null && b.Code.Book == vv.Location.Book)
+                                            .Select(b => b.FullName).FirstOrDefault(),
                     });
                 }
 

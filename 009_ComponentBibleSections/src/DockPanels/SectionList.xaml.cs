@@ -163,10 +163,11 @@ namespace Component.BibleSections.DockPanels
 			else if(value is int)
 			{
 				var bookIndex =(int) value;
-				if(BibleBooks != null && bookIndex<= BibleBooks.Count)
+				BibleBook book = BibleBooks == null ? null : BibleBooks.FirstOrDefault(b => b.Code != null && b.Code.Book == bookIndex);
+				if(book != null)
 				{
-					// Book numbers are one-based, so book 1 reads BibleBooks[0].
-					result = BibleBooks[bookIndex-1].FullName;
+					// The book is found by its number, since a translation may lack some books.
+					result = book.FullName;
 				}
 			}
 			return result;
