@@ -886,7 +886,7 @@ namespace Component.BibleView
       {
         // FileMode.Open throws when the file doesn't exist. A first run therefore falls back to
         // defaults and also sends the read-failure message.
-        using (FileStream fileReader = new FileStream(filename, FileMode.Open))
+        using (FileStream fileReader = new FileStream(filename, FileMode.Open, FileAccess.Read))
         {
           System.Xml.Serialization.XmlSerializer serializer =
             new System.Xml.Serialization.XmlSerializer(typeof(ViewConfiguration));

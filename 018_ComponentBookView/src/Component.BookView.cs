@@ -450,7 +450,7 @@ namespace Component.BookView {
 
         private void ReadConfiguration(string filename) {
             try {
-                using (System.IO.FileStream reader = new System.IO.FileStream(filename, System.IO.FileMode.Open)) {
+                using (System.IO.FileStream reader = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read)) {
                     // The type must match what WriteConfiguration serialises, or a saved file
                     // cannot be read back.
                     XmlSerializer deSerializer = new XmlSerializer(typeof(Component.BookView.Configuration.ViewConfiguration));

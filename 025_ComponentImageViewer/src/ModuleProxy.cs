@@ -400,7 +400,7 @@ namespace Component.ImageViewer
         {
             try
             {
-                using (FileStream stream = new FileStream(filename, FileMode.Open))
+                using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ViewConfiguration));

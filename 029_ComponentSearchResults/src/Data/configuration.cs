@@ -54,7 +54,7 @@ namespace Component.SearchResults.Data
             {
                 // FileMode.Open throws when the file does not exist, for example on first use.
                 // That case also ends in the catch, returns defaults and reports a message.
-                using (FileStream fileStream = new FileStream(filename, FileMode.Open))
+                using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
                     // DTDs are prohibited and there is no resolver, so the file cannot pull in
