@@ -295,7 +295,7 @@ namespace Component.BibleView.ColumnView
 							#endregion
 
 							#region Write the actual text
-							Collection<VerseText> thesechapterText = chapters[columnIndex].Verses;
+							Collection<VerseText> thesechapterText = chapters[columnIndex].Verses ?? new Collection<VerseText>();
 
 							Paragraph currentParagraph;
 							Run currentSupNumber;
