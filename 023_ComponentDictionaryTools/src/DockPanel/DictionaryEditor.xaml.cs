@@ -27,8 +27,8 @@ namespace Component.DictionaryTools.DockPanel
 		private Collection<ChangedEntry> _changedEntries;
 		private bool _isChangingDictionary;
 		/// <summary>
-		/// Set by any edit to title, code or language. It is never cleared, so once set the close
-		/// prompt always appears.
+		/// Set by any edit to title, code or language; cleared when the dictionary is saved or
+		/// another one is loaded.
 		/// </summary>
 		private bool _dictionaryInfoChanged;
 
@@ -64,6 +64,7 @@ namespace Component.DictionaryTools.DockPanel
 						// closes without saving anything.
 						if (this.cmbDictionaries.SelectedItem != null)
 						{
+							this.SaveCurrentEntryBeforeExit();
 							var currentDictionary = this.cmbDictionaries.SelectedItem as DictionaryInfo;
 							this.SaveCurrentChanges(currentDictionary);
 							return; // no point in continuing execution, we have just saved background
@@ -147,6 +148,7 @@ namespace Component.DictionaryTools.DockPanel
 			}
 
 			_isChangingDictionary = false;
+			_dictionaryInfoChanged = false;
 		}
 
 		private void SaveCurrentChanges(DictionaryInfo currentDictionary)
@@ -156,6 +158,7 @@ namespace Component.DictionaryTools.DockPanel
 				// Title, code and language are written first, then each pending entry in the order
 				// it was recorded.
 				currentDictionary.SaveDictionaryInfo();
+				_dictionaryInfoChanged = false;
 
 				if (_changedEntries.Count > 0)
 				{
