@@ -261,7 +261,7 @@ namespace Component.BibleView
     /// <param name="window">The closing control.</param>
     public override void WindowClosing(Control window)
     {
-      _viewDocument.RemoveViewContainer((ViewContainer)window);
+      ((ViewContainer)window).ParentViewDocument.RemoveViewContainer((ViewContainer)window);
       // When the last container of the active document is closed, the view-dependent commands are
       // disabled until a view is shown again.
       if (_viewDocument.GetCurrent() == null)

@@ -126,7 +126,7 @@ namespace Component.ImageViewer
         /// </summary>
         public override void WindowClosing(System.Windows.Controls.Control window)
         {
-            _viewDocument.RemoveViewContainer(window as ViewContainer);
+            (window as ViewContainer).ParentViewDocument.RemoveViewContainer(window as ViewContainer);
             foreach (var plugin in _viewPlugins)
                 if ((plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).GetType() == (window as ViewContainer).CurrentView.GetType())
                     if ((plugin as Component.ImageViewer.ViewPlugin.ImageViewerBase).ActivatingButton.HasControls)
