@@ -97,7 +97,8 @@ namespace Component.BibleView.Objects
         }
 
 		/// <summary>
-		/// The current container is reset to null only once no containers remain.
+		/// When the current container is removed, the last remaining one becomes current; with
+		/// none left it is reset to null.
 		/// </summary>
 		internal void RemoveViewContainer(ViewContainer contaier)
         {
@@ -105,6 +106,10 @@ namespace Component.BibleView.Objects
 			if (ViewContainers.Count == 0)
             {
 				_currentContainer = null;
+			}
+			else if (_currentContainer == contaier)
+			{
+				_currentContainer = ViewContainers[ViewContainers.Count - 1];
 			}
 		}
 
