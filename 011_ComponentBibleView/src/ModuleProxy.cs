@@ -325,7 +325,7 @@ namespace Component.BibleView
           if (((BibleViewBase)info).ActivatingButton.HasControls)
           {
             ((BibleViewBase)info).ActivatingButton.IsChecked = false;
-            if (((BibleViewBase)info).GetType() == ((ViewContainer)control).CurrentView.GetType())
+            if (viewContainer != null && ((BibleViewBase)info).GetType() == viewContainer.CurrentView.GetType())
             {
               ((BibleViewBase)info).ActivatingButton.IsChecked = isVisible;
               if (viewContainer != null && isVisible)
