@@ -143,11 +143,14 @@ namespace Component.ImageViewer.StandardView
             
             // A new worker starts only when none is running. While one is alive, its drain loop
             // also picks up requests queued after it began.
-            if(newThread == null || !newThread.IsAlive)
+            lock(lockObject)
             {
-                ThreadStart childref    = new ThreadStart(ProcessTask);
-                newThread               = new Thread(childref);
-                newThread.Start();
+                if(newThread == null || !newThread.IsAlive)
+                {
+                    ThreadStart childref    = new ThreadStart(ProcessTask);
+                    newThread               = new Thread(childref);
+                    newThread.Start();
+                }
             }
         }
         
@@ -225,6 +228,18 @@ namespace Component.ImageViewer.StandardView
                         }
                     }
                 }));
+
+            // A request queued after the drain ended, while this thread was still alive, gets a
+            // new worker.
+            lock(lockObject)
+            {
+                newThread = null;
+                if(requestQueue.Count > 0)
+                {
+                    newThread = new Thread(new ThreadStart(ProcessTask));
+                    newThread.Start();
+                }
+            }
         }
 
         #region information...
