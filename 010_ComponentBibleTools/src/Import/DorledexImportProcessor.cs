@@ -60,7 +60,10 @@ namespace Component.BibleTools.Import
                 // added.
                 newBible.SaveBibleInformation();
 
-                ImportStep(this, new ImportStepEventArgs(newBible.BibleInfoText, 0, false));
+                if (ImportStep != null)
+                {
+                    ImportStep(this, new ImportStepEventArgs(newBible.BibleInfoText, 0, false));
+                }
 
                 var bibleBooks = from book in bibleInformationNode.Parent.Elements("BIBLEBOOK")
                                  select book;
@@ -102,7 +105,10 @@ namespace Component.BibleTools.Import
 
                     // Progress is reported before the book is counted, so the first book reports
                     // 0. For example, the 34th of 66 books reports 33 * 100 / 66 = 50.
-                    ImportStep(this, new ImportStepEventArgs(newBook.FullName, bookNumber * 100 / bookCount, false));
+                    if (ImportStep != null)
+                    {
+                        ImportStep(this, new ImportStepEventArgs(newBook.FullName, bookNumber * 100 / bookCount, false));
+                    }
 
                     bookNumber++;
 

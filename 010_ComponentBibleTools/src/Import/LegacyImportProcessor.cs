@@ -110,7 +110,10 @@ namespace Component.BibleTools.Import
 
                 if (i % 50 == 0)
                 {
-                    ImportStep(this, new ImportStepEventArgs(null, (i * 100) / numOfVerse, false));
+                    if (ImportStep != null)
+                    {
+                        ImportStep(this, new ImportStepEventArgs(null, (i * 100) / numOfVerse, false));
+                    }
                 }
             }
 
@@ -304,7 +307,10 @@ namespace Component.BibleTools.Import
 
                             bibleInfo.BibleBooks.Add(book);
 
-                            ImportStep(this, new ImportStepEventArgs($"{nBookCounter}\t{book.FullName}", 0, false));
+                            if (ImportStep != null)
+                            {
+                                ImportStep(this, new ImportStepEventArgs($"{nBookCounter}\t{book.FullName}", 0, false));
+                            }
 
                             nBookCounter += 1;
                         }
