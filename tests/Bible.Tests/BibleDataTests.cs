@@ -271,11 +271,14 @@ public class BibleDataTests : IClassFixture<SavedBibleFixture>
 			CommonFunctions.SetObjectIntoSettingsBucket( "ChapterVerseSeparator", "," );
 			Assert.Equal( "John 3,16", verse.ToString( true ) );
 			Assert.Equal( "Gen 1,2 - 3", new VerseRange( "001001002", "001001003" ).ToString( true ) );
+			Assert.Equal( "Gen 1:1 - Exod 1:5", new VerseRange( N( 1, 1, 1 ), N( 2, 1, 5 ) ).ToString( books, true, ":" ) );
+			Assert.Equal( "001001001", new VerseRange( N( 1, 1, 1 ), null ).ToString() );
 
 			var ranges = new VerseRangeCollection( "001001002-001001003;003003016" );
 			Assert.Equal( "001001002-001001003;003003016", ranges.ToString() );
 			Assert.Equal( "Gen 1:2 - 3; Jn 3:16", ranges.ToString( books, true, ":" ) );
 			Assert.True( N( 1, 50, 26 ) < N( 2, 1, 1 ) && N( 2, 1, 1 ) <= N( 2, 1, 1 ) && N( 3, 3, 16 ) == verse );
+			Assert.Contains( N( 3, 3, 16 ), new HashSet<VerseNumber> { verse } );
 		}
 		finally
 		{

@@ -166,6 +166,7 @@ public class BookDataTests
 			Assert.Equal( "Chapter 1", chapter.Title );
 			Assert.Equal( "third", chapter.TextItems[location.ParagraphNumber.Value].Text );
 			Assert.True( location == chapter.TextItems[1].ResourceLocation );
+			Assert.True( location.Equals( chapter.TextItems[1].ResourceLocation ) );
 			Assert.Equal( "BDLOC title; Chapter 1, (1)", location.GetReadableLocation( true ) );
 			Assert.Null( new BookLocation( "BDLOC|2" ).GetBookChapter() );
 			Assert.False( new BookLocation( "NOSUCHBOOK|0" ).IsValid() );

@@ -30,7 +30,10 @@ public class DictionaryTests
 	{
 		ImportFinishedEventArgs finished = null;
 		IImportProcessor processor = new LegacyImportProcessor();
-		processor.ImportStep += ( s, e ) => steps.Add( e );
+		if( steps != null )
+		{
+			processor.ImportStep += ( s, e ) => steps.Add( e );
+		}
 		processor.ImportFinished += ( s, e ) => finished = e;
 		processor.ProcessFile( dctPath );
 		return finished;
@@ -56,6 +59,10 @@ public class DictionaryTests
 			Assert.Equal( new[] { "Abba", "Adam", "Zion" }, dictionary.ReadAllEntries( true ) );
 			Assert.Equal( "The first man. See Genesis 2:7.\\nAlso Romans 5:14.", dictionary.ReadEntryExplanation( "Adam" ) );
 			Assert.Equal( "Sample Bible Dictionary Zion", new DictionaryDocument( "Zion", "SBD" ).ToString() );
+
+			Remove( "SBD" );
+			Assert.False( Import( sample, null ).IsError );
+			Assert.Equal( 3, Find( "SBD" ).ReadAllEntries( true ).Count );
 		}
 		finally
 		{
@@ -68,7 +75,7 @@ public class DictionaryTests
 	{
 		try
 		{
-			var dictionary = new DictionaryInfo { Title = "Editor Test", Code = "TEDT", Language = "en" };
+			var dictionary = new DictionaryInfo { Title = "Editor Test", Code = "TEDT", Language = "en", Version = new Version( 1, 0 ) };
 			dictionary.SaveDictionaryInfo();
 			dictionary.AddDictionaryEntry( "Bethel", "House of God." );
 
@@ -79,7 +86,7 @@ public class DictionaryTests
 			Assert.Throws<ArgumentNullException>( () => dictionary.UpdateDictionaryEntry( "Dan", "" ) );
 
 			var read = Find( "TEDT" );
-			Assert.Equal( "Editor Test Renamed", read.Title );
+			Assert.Equal( ("Editor Test Renamed", new Version( 1, 0 )), (read.Title, read.Version) );
 			Assert.Equal( new[] { "Bethel", "Dan" }, read.ReadAllEntries( true ) );
 			Assert.Equal( "House of God. See Genesis 28:19.", read.ReadEntryExplanation( "Bethel" ) );
 			Assert.Equal( "A tribe of Israel.", read.ReadEntryExplanation( "Dan" ) );
