@@ -143,6 +143,17 @@ public class CommentaryTests : IDisposable
 		Assert.Empty( commentary.GetCommentFor( N( 43, 3, 18 ) ) );
 		Assert.Equal( "Another.", Assert.Single( commentary.GetCommentFor( N( 43, 3, 16 ) ) ).CommentText );
 		Assert.Throws<ArgumentException>( () => commentary.AddComment( new Comment { CommentText = "Nowhere." } ) );
+
+		// The rows come by location, so another comment's row lies between the two of "Wide.".
+		commentary.AddComment( new Comment { CommentText = "Wide.", Location = new VerseRangeCollection( "043004001-043004005;043004003" ) } );
+		commentary.AddComment( new Comment { CommentText = "Inside.", Location = new VerseRangeCollection( "043004002-043004004" ) } );
+		Assert.Equal( new[] { "Wide.", "Inside." }, commentary.GetCommentFor( N( 43, 4, 3 ) ).Select( c => c.CommentText ) );
+
+		// A range across a book or a chapter holds the verses on both sides of the break.
+		commentary.AddComment( new Comment { CommentText = "Across.", Location = new VerseRangeCollection( "042024053-043001002;043005047-043006002" ) } );
+		Assert.Equal( "Across.", Assert.Single( commentary.GetCommentFor( N( 43, 1, 1 ) ) ).CommentText );
+		Assert.Equal( "Across.", Assert.Single( commentary.GetCommentFor( new VerseNumber( 43, 1, null ) ) ).CommentText );
+		Assert.Equal( "Across.", Assert.Single( commentary.GetCommentFor( N( 43, 6, 1 ) ) ).CommentText );
 	}
 
 	[Fact]

@@ -264,9 +264,10 @@ namespace Source.CommentaryData.Resource
                 selectQuery = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header " +
                                               @"FROM CommentLocation cl " +
                                               @"JOIN Comment c ON cl.CommentId = c.CommentId " +
-                                              @"WHERE cl.FromBook <= @Book AND cl.ToBook >= @Book AND " +
-                                              @"cl.FromChapter <= @Chapter AND cl.ToChapter >= @Chapter AND " +
-                                              @"(cl.FromVerse <= @Verse OR cl.FromVerse IS NULL) AND (cl.ToVerse >= @Verse OR cl.ToVerse IS NULL) " +
+                                              @"WHERE (cl.FromBook < @Book OR (cl.FromBook = @Book AND (cl.FromChapter < @Chapter OR " +
+                                              @"(cl.FromChapter = @Chapter AND (cl.FromVerse <= @Verse OR cl.FromVerse IS NULL))))) AND " +
+                                              @"(cl.ToBook > @Book OR (cl.ToBook = @Book AND (cl.ToChapter > @Chapter OR " +
+                                              @"(cl.ToChapter = @Chapter AND (cl.ToVerse >= @Verse OR cl.ToVerse IS NULL))))) " +
                                               @"ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
             }
             else
@@ -276,8 +277,8 @@ namespace Source.CommentaryData.Resource
                 selectQuery = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header " +
                                               @"FROM CommentLocation cl " +
                                               @"JOIN Comment c ON cl.CommentId = c.CommentId " +
-                                              @"WHERE cl.FromBook <= @Book AND cl.ToBook >= @Book AND " +
-                                              @"cl.FromChapter <= @Chapter AND cl.ToChapter >= @Chapter " +
+                                              @"WHERE (cl.FromBook < @Book OR (cl.FromBook = @Book AND cl.FromChapter <= @Chapter)) AND " +
+                                              @"(cl.ToBook > @Book OR (cl.ToBook = @Book AND cl.ToChapter >= @Chapter)) " +
                                               @"ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
             }
 
@@ -297,15 +298,14 @@ namespace Source.CommentaryData.Resource
                     using (SqlCeDataReader databaseReader = sqlCommand.ExecuteReader())
                     {
                         Comment comment = null;
-                        // A new Comment starts whenever CommentId differs from the previous row.
-                        // Starting at Guid.Empty lets the first non-empty id open a Comment.
-                        Guid commentId = Guid.Empty;
+                        // A new Comment starts at the first row of each CommentId; the rows of one
+                        // comment need not be adjacent, as they are ordered by location.
                         while (databaseReader.Read())
                         {
                             Guid newId = SqlCeDataManagerSupport.GetGuid(databaseReader, "CommentId");
-                            if (commentId != newId)
+                            comment = comments.FirstOrDefault(c => c.CommentId == newId);
+                            if (comment == null)
                             {
-                                commentId = newId;
                                 comment = new Comment();
                                 comment.CommentId = newId;
                                 comments.Add(comment);
