@@ -222,6 +222,8 @@ public class BibleDataTests : IClassFixture<SavedBibleFixture>
 			var names = new BookNameVersions();
 			names.NameVersions.Add( new NameVersionList( 3, "Jhn, Joh" ) );
 			names.SaveSaveBookNameVersions();
+			// A save with no names read, as OK in the editor with no book chosen, keeps them.
+			new BookNameVersions().SaveSaveBookNameVersions();
 
 			CommonFunctions.SetObjectIntoSettingsBucket( "SelectedBibles", new Collection<BibleInfo> { FindSaved() } );
 

@@ -100,6 +100,8 @@ namespace Source.BibleBookNamesData.Data
         {
             // A null argument is rejected before the connection is opened, so nothing is deleted.
             if (bookNameVersions == null) { throw new ArgumentNullException("bookNameVersions"); }
+            // Names that were never read are not saved, so the stored ones stay.
+            if (bookNameVersions.NameVersions == null) { return; }
 
             string connectionString = DoesDbExist();
 
@@ -117,7 +119,6 @@ namespace Source.BibleBookNamesData.Data
                 connection.Open();
                 command.ExecuteNonQuery();
 
-                // When NameVersions is null, the delete still commits and the table is left empty.
                 if (bookNameVersions.NameVersions != null)
                 {
                     command.CommandText = "INSERT INTO BookNames (BookId, Names) VALUES ( @BookId, @Names)";
