@@ -88,6 +88,11 @@ namespace Component.ResourceUpdates.DockPanels
         int numberOfResourceDownloads = 0;
 
         /// <summary>
+        /// Set when one of the current downloads fails, so the last one to complete reports the failure
+        /// </summary>
+        bool resourceUpdateFailed = false;
+
+        /// <summary>
         /// Stores all download mangers used to update a resource at a time
         /// </summary>
         private Collection<DownloadManager> donwloadManagers = new Collection<DownloadManager>();
@@ -328,6 +333,10 @@ namespace Component.ResourceUpdates.DockPanels
                     UpdateItem updateItem = downloadManager.DownloadFor as UpdateItem;
                     if (updateItem != null)
                     {
+                        // A failed or cancelled download is neither installed nor marked as updated
+                        if (e.Error != null || e.Cancelled)
+                            throw e.Error ?? new OperationCanceledException();
+
                         if (updateItem.InstallationHandler != null)
                         {
                             // Apply update now
@@ -371,7 +380,18 @@ namespace Component.ResourceUpdates.DockPanels
                                     finally
                                     {
                                         File.Delete(updateItem.DestinationLocation);
-                                        Directory.Delete(fldrCandidate, true);
+                                        try
+                                        {
+                                            Directory.Delete(fldrCandidate, true);
+                                        }
+                                        catch (IOException)
+                                        {
+                                            // An executable still running keeps its folder
+                                        }
+                                        catch (UnauthorizedAccessException)
+                                        {
+                                            // An executable still running keeps its folder
+                                        }
                                     }
                                     break;
 
@@ -390,6 +410,7 @@ namespace Component.ResourceUpdates.DockPanels
             }
             catch (Exception ex)
             {
+                this.resourceUpdateFailed = true;
                 MessengerInfoMessage.SendExceptionMessage(this.ModuleName, ex);
             }
             finally
@@ -401,7 +422,11 @@ namespace Component.ResourceUpdates.DockPanels
                 {
                     this.HasRunUpdate = true;
                     this.progressBar.IsIndeterminate = false;
-                    MessageBox.Show(this.FindWindow(), Properties.Resources.MessageUpdatesAppliedSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
+                    if (this.resourceUpdateFailed)
+                        MessageBox.Show(this.FindWindow(), Properties.Resources.MessageUpdatesAppliedError, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                    else
+                        MessageBox.Show(this.FindWindow(), Properties.Resources.MessageUpdatesAppliedSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
+                    this.resourceUpdateFailed = false;
                     this.GetPanelConfiguraiton();
                 }
             }
@@ -736,7 +761,7 @@ namespace Component.ResourceUpdates.DockPanels
                                 Version sysVersion = asm != null ? asm.GetName().Version : null;
 
                                 updateItem.OldVersion = sysVersion;
-                                if (sysVersion > updateItem.Version)
+                                if (sysVersion >= updateItem.Version)
                                 {
                                     // There is no update required for this resource pack
                                     updateItem.ItemUpdateStatus = UpdateStatus.NoUpdateRequired;
