@@ -162,8 +162,8 @@ namespace Component.BibleManager.Forms
                 };
 
                 CustomGroups.Add( newCategory );
-                _cmbCustomGroups.SelectedItem = newCategory;
                 GetGroupCategories();
+                _cmbCustomGroups.SelectedItem = newCategory;
                 EnableOrDisableCategoryButtons();
                 EnableOrDisableGroupButtons();
             }
@@ -231,6 +231,14 @@ namespace Component.BibleManager.Forms
         /// Clicking the tree changes its selection, so the button state is refreshed on mouse up.
         /// </summary>
         private void _treeLayoutDesign_MouseUp(object sender, MouseButtonEventArgs e)
+        {
+            EnableOrDisableGroupButtons();
+        }
+
+        /// <summary>
+        /// The selection also moves by keyboard, so the button state is refreshed with it.
+        /// </summary>
+        private void _treeLayoutDesign_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             EnableOrDisableGroupButtons();
         }
