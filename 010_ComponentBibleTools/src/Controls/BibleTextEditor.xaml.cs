@@ -127,12 +127,13 @@ namespace Component.BibleTools.Controls
             Collection<VerseText> verseCollection = LbChapterVerses.ItemsSource as Collection<VerseText>;
             if (verseCollection != null) {
                 VerseText lastItem = verseCollection.LastOrDefault();
+                // The new verse goes into the chapter shown; in a chapter with no verses it is verse 1.
                 verseCollection.Add(new VerseText(
-                    lastItem.Bible,
+                    _editedBible,
                     new VerseNumber(
-                        lastItem.Location.Book,
-                        lastItem.Location.Chapter,
-                        lastItem.Location.Verse + 1),
+                        (cmbBook.SelectedItem as BibleBook).Code.Book,
+                        cmbChapter.SelectedIndex + 1,
+                        lastItem != null ? lastItem.Location.Verse + 1 : 1),
                     ""));
 
                 // Resetting the source makes the list show the changed collection.
