@@ -310,6 +310,7 @@ namespace Component.BooksTools.DockPanel
                 // New sections start with type ParagraphText and are added at the end of the chapter's
                 // list.
                 chapterTexts.Add(new ChapterText() { Type = BookTextType.ParagraphText });
+                this.AddChangedObject(this.cmbChapters.SelectedItem);
             }
         }
         #endregion
