@@ -230,12 +230,12 @@ namespace Component.Commentaries.DockPanels
         /// <returns></returns>
         private string PrepareBibleTexts(string paragraph)
         {
-            // Matches are found on the unchanged input while replacements go into a copy. Replace
-            // changes every occurrence of the same code at once.
+            // Matches are found on the unchanged input, and each is replaced at its own place in
+            // a copy, last first, so the places of the earlier ones stay valid.
             String modifiedParagraph = paragraph;
             MatchCollection matches = _bibleCodeSearchRegEx.Matches(paragraph);
 
-            foreach (Match match in matches)
+            foreach (Match match in matches.Cast<Match>().Reverse())
             {
                 string matchValue = match.Value;
                 matchValue = matchValue.Trim();
@@ -245,7 +245,7 @@ namespace Component.Commentaries.DockPanels
                 VerseRangeCollection vr = new VerseRangeCollection(matchValue);
                 if (null != vr)
                 {
-                    modifiedParagraph = modifiedParagraph.Replace(matchValue, vr.ToString(true));
+                    modifiedParagraph = modifiedParagraph.Remove(match.Index, matchValue.Length).Insert(match.Index, vr.ToString(true));
                 }
             }
             return modifiedParagraph;
