@@ -28,9 +28,8 @@ namespace Component.CommentaryTools.DockPanel
 		}
 
 		/// <summary>
-		/// Picks a processor from the file extension; the comparison is case-sensitive, so ".CM" is
-		/// rejected. For an unknown extension the processor stays null, and the subscription below
-		/// throws into the catch.
+		/// Picks a processor from the file extension, in any case. An unknown extension is reported
+		/// once and leaves the dialog ready for another file.
 		/// </summary>
 		private void _btnImport_Click(object sender, RoutedEventArgs e)
 		{
@@ -44,7 +43,7 @@ namespace Component.CommentaryTools.DockPanel
 				IImportProcessor importProcessor = null;
 
 				string fileExt = Path.GetExtension(this._txtFilePath.Text);
-				switch (fileExt)
+				switch (fileExt.ToLowerInvariant())
 				{
 					case ".cm":
 						importProcessor = new LegacyImportProcessor();
@@ -55,7 +54,9 @@ namespace Component.CommentaryTools.DockPanel
 					default:
 						string info = string.Format(Properties.Resources.FailedToImportCommentaryMessage, this._txtFilePath.Text.Trim());
 						MessengerInfoMessage.SendMessage(this, info, MessageType.error);
-						break;
+						this._btnCancel.IsEnabled = true;
+						this._btnImport.IsEnabled = true;
+						return;
 				}
 
 				importProcessor.ImportFinished += new ImportFinishedEventHandler(this.importProcessor_ImportFinished);
