@@ -94,6 +94,12 @@ namespace Component.Images.DockPanels
         /// </summary>
         private void ReadFiles()
         {
+            // Loaded comes again each time the panel's tab is shown; the folders are read only once.
+            if (this._isLoaded)
+            {
+                return;
+            }
+
             // Get the sources
             var imagesLocation = Path.Combine(CommonFunctions.GetApplicationRootFolder(), IMAGES_FOLDER);
             // Fills LocalFiles. A folder's source is added before its sub-folders' sources.
@@ -149,7 +155,8 @@ namespace Component.Images.DockPanels
                 else
                 {
                     // Explode the directory structure
-                    var filesToExplore = Directory.EnumerateFiles(innerDirectory);
+                    // The list is taken before any file is renamed, so a renamed file is not met again.
+                    var filesToExplore = Directory.GetFiles(innerDirectory);
                     Objects.Group currentGroup = null;
                     // A folder with no files gets no group chain. Its sub-folders are still
                     // scanned below and build their own chains.
@@ -190,6 +197,12 @@ namespace Component.Images.DockPanels
                             // For example, the third image in "Israel" becomes "Israel000003.jpg".
                             // The count covers only non-layout files in this folder.
                             var newName = Path.Combine(Path.GetDirectoryName(currentImage), string.Format("{0}{1:d6}{2}", folderName, sequence, currentExtension));
+                            // A name that another file holds from an earlier scan is passed over.
+                            while (File.Exists(newName) && !newName.Equals(currentImage, StringComparison.OrdinalIgnoreCase))
+                            {
+                                newName = Path.Combine(Path.GetDirectoryName(currentImage), string.Format("{0}{1:d6}{2}", folderName, ++sequence, currentExtension));
+                            }
+
                             File.Move(currentImage, newName);
 
                             Objects.SourceFile singleItem = new Objects.SourceFile();

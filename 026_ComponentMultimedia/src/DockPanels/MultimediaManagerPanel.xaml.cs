@@ -162,6 +162,12 @@ namespace Component.Multimedia.DockPanels
         /// </summary>
         private void ReadFiles()
         {
+            // Loaded comes again each time the panel's tab is shown; the folders are read only once.
+            if (_isLoaded)
+            {
+                return;
+            }
+
             string path = IO.Path.Combine(CommonFunctions.GetApplicationRootFolder(), MULTIMEDIA_FOLDER);
             // Fills LocalFiles with one entry per folder that has items; the tree below is built
             // only from those entries.
@@ -218,7 +224,8 @@ namespace Component.Multimedia.DockPanels
                 else
                 {//There is no configuration file, create one
                     //1 Check if there are multimedia files in the current directory
-                    IEnumerable<string> fileList = IO.Directory.EnumerateFiles(subDir);
+                    // The list is taken before any file is renamed, so a renamed file is not met again.
+                    IEnumerable<string> fileList = IO.Directory.GetFiles(subDir);
                     Group rootGroup = null;
                     // Builds one nested Group per path segment below the media root. For
                     // "Psalms\Choir" the files go into the "Choir" group inside "Psalms".
@@ -252,8 +259,12 @@ namespace Component.Multimedia.DockPanels
                             string parentDirName = IO.Path.GetFileNameWithoutExtension(IO.Path.GetDirectoryName(file));
                             var newFileName = IO.Path.Combine(IO.Path.GetDirectoryName(file), 
                                 string.Format("{0}{1:d6}{2}", parentDirName, mediaFileIndex, fileExt));
-                            // File.Move throws if the target name already exists, and the
-                            // exception leaves this method and ReadFiles.
+                            // A name that another file holds from an earlier scan is passed over.
+                            while (IO.File.Exists(newFileName) && !newFileName.Equals(file, StringComparison.OrdinalIgnoreCase))
+                            {
+                                newFileName = IO.Path.Combine(IO.Path.GetDirectoryName(file),
+                                    string.Format("{0}{1:d6}{2}", parentDirName, ++mediaFileIndex, fileExt));
+                            }
                             IO.File.Move(file, newFileName);
                             SourceFile fileInfo = new SourceFile()
                             {
