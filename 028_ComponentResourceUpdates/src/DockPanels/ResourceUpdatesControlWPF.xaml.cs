@@ -333,9 +333,13 @@ namespace Component.ResourceUpdates.DockPanels
                     UpdateItem updateItem = downloadManager.DownloadFor as UpdateItem;
                     if (updateItem != null)
                     {
-                        // A failed or cancelled download is neither installed nor marked as updated
+                        // A failed or cancelled download is neither installed nor marked as updated,
+                        // and what it left is removed so that it is not applied later either
                         if (e.Error != null || e.Cancelled)
+                        {
+                            File.Delete(updateItem.DestinationLocation);
                             throw e.Error ?? new OperationCanceledException();
+                        }
 
                         if (updateItem.InstallationHandler != null)
                         {
